@@ -1,0 +1,85 @@
+using BradaLix.Collections;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace BradaLix.UI.Menu {
+	/// <summary>
+	/// Travel section listing worlds in a slider; cards are built once per language.
+	/// </summary>
+	public sealed class MenuTravel : MenuSection {
+
+		[SerializeField]
+		private RectTransform environmentCardPrefab;
+
+		public override void OnLanguageChange(string value) {
+			var panel = GetPageLayout(pagePanel);
+			if (panel.childCount > 0)
+				panel.EmptyContent(0);
+		}
+
+		public override void OnFocus(string page) {
+			var layout = GetPageLayout(page);
+
+			switch (page) {
+				case pagePanel:
+					string equipped = Environments.instance.GetEquipped(".");
+					var missions = layout as Slider;
+					// Cards already exist, so only slide to the equipped world without animation.
+					if (missions.childCount > 0) {
+						missions.SlideTo(equipped, 0f);
+					} else {
+						foreach (var environmentEntry in Environments.models) {
+							var environment = environmentEntry.Key;
+							var model = environmentEntry.Value;
+							string title = Environments.GetTitle(environment);
+							string description = Environments.GetDescription(environment);
+							bool owned = Environments.instance.IsOwned(environment);
+							bool selected = environment == equipped;
+							var preview = Pelbelor.Texture("Environments/" + environment + "-Preview");
+
+							// The card is named after the environment slug, used later by
+							// GetElement.
+							var missionCard = Utils.Instantiate<RectTransform>(environmentCardPrefab,
+								environment, transform).GetComponent<MenuEnvironmentCard>();
+							missionCard.SetPreview(preview);
+							missionCard.SetText(title, description);
+							missionCard.SetAction(model.payment, owned, selected);
+							missionCard.AddButtonListener(OnEnvironmentClick, false);
+							missions.Insert(missionCard.rectTransform);
+						}
+
+						missions.Calculate();
+						missions.ForceSlideTo(equipped);
+					}
+					break;
+			}
+
+			UserInterface.instance.menu.SetToolbar(Localization.Get("travel_" + page), true);
+		}
+
+		private void OnEnvironmentClick(MenuEnvironmentCard element) {
+			string environment = element.name;
+			string previous = Environments.instance.GetEquipped(".");
+			if (environment != previous) {
+				if (!Environments.instance.IsOwned(environment)) {
+					try {
+						Environments.instance.Purchase(environment);
+					} catch (Storing.Collections.InsufficientBalanceException) {
+						Toast.CreateInMenu("insufficient_cash", Localization.Get("insufficient_cash"), 1f,
+							Toast.dangerColor);
+						element.button.GetComponent<RaisedButton>().Shake();
+						return;
+					}
+				}
+				Environments.instance.Equip(environment);
+				var missions = GetPageLayout(pagePanel) as Slider;
+				// The previous world's card is reset before marking the new one.
+				missions.GetElement(previous).GetComponent<MenuEnvironmentCard>().SetButton(true);
+				element.SetButton(true, true);
+
+				// Loads the chosen world after equipping it.
+				Environment.Create(environment);
+			}
+		}
+	}
+}
