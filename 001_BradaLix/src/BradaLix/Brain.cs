@@ -1,7 +1,6 @@
 using UnityEngine;
 using BradaLix.Collections;
 using BradaLix.UI;
-using BradaLix.Map;
 using BradaLix.Social;
 using Advertisements;
 using Storing;

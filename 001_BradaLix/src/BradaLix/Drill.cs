@@ -169,7 +169,7 @@ namespace BradaLix
 
                 if(!machine.GetPropertyAsBool("hull_invulnerability"))
                 {
-                    machine.body.ShowPain(duration, TweenEasing.linear);
+                    machine.body.ShowPain(duration, TweenEasing.Linear);
                 }
             }
 
@@ -265,7 +265,7 @@ namespace BradaLix
             // Emission is inversely proportional to duration: 0.5 s gives a multiplier of 20.
             PlayParticles(10f / duration);
 
-            TweenManager.AddTween(machine.gameObject, "drill", true, true, duration, TweenEasing.linear, GetStep(machine.transform.position, tilePosition), OnComplete);
+            TweenManager.AddTween(machine.gameObject, "drill", true, true, duration, TweenEasing.Linear, GetStep(machine.transform.position, tilePosition), OnComplete);
 
             machine.body.LoopDrillSound(Environment.equipped.drillIdleAudioClip);
             machine.collisions.Reset();
@@ -297,7 +297,7 @@ namespace BradaLix
 
             machine.transform.position = position;
 
-            holesTransform.position = tile.transform.position.TranslateZ(-10);
+            holesTransform.position = Utils.TranslateZ(tile.transform.position, -10);
             holesTransform.eulerAngles = Vector3.forward * angles;
 
             if(holesTransform.eulerAngles.z % 180f != 0f)

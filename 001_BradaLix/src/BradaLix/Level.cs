@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using BradaLix.Collections;
-using BradaLix.Collections.Environments;
+using static BradaLix.Collections.Environments;
 using BradaLix.UI;
 
 namespace BradaLix

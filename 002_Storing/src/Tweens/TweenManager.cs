@@ -33,13 +33,12 @@ namespace Tweens {
             if(oldTween != null && !queue) oldTween.Stop();
 
             Tween tween = gameObject.AddComponent<Tween>();
-            UnityAction onQueue = null;
 
-            // A queued tween must not autoplay; it starts from its onQueue callback instead.
-            // Without autoplay, no callback is set and the caller starts it.
+            // A queued tween must not autoplay; the running tween's onQueue callback starts it
+            // instead. Without autoplay, no callback is set and the caller starts it.
             if(oldTween != null && queue && autoplay) {
                 autoplay = false;
-                onQueue = () => {
+                oldTween.onQueue = () => {
                     tween.Play();
                 };
             }
@@ -50,7 +49,6 @@ namespace Tweens {
             tween.easing = easing;
             tween.onStep = onStep;
             tween.onComplete = onComplete;
-            tween.onQueue = onQueue;
             return(tween);
         }
         public static Tween AddLoopTween(this GameObject gameObject, string name, bool autoplay, bool queue, float duration,

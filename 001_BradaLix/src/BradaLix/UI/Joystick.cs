@@ -158,7 +158,7 @@ namespace BradaLix.UI {
 				if (highlightTimeout > 5f) {
 					float origin = UnityEngine.Random.Range (-2f, 2f);
 					Vector2 from = new Vector2 (-4f, origin), to = new Vector2 (4f, -origin);
-					Tweens.TweenManager.AddTween (handle.gameObject, "rubber", true, false, 1f, Tweens.TweenEasing.easeOutCubic, delegate (float delta, float spent) {
+					Tweens.TweenManager.AddTween (handle.gameObject, "rubber", true, false, 1f, Tweens.TweenEasing.EaseOutCubic, delegate (float delta, float spent) {
 						// sin at twice 2π makes two full left-right swings in the tween's one
 						// second.
 						float pingPong = (1f + Mathf.Sin (delta * 2f * 2f * Mathf.PI)) / 2f;
@@ -197,11 +197,11 @@ namespace BradaLix.UI {
 
 		private void ToggleHandleIcon (string name, bool active) {
 			Transform icon = handle.Find ("Icons/" + name);
-			Tweens.TweenManager.AddTween (icon.gameObject, "scale", true, false, 0.3f, Tweens.TweenEasing.easeInOutCubic, Tweens.Tween.CreateStepScale2D (icon, icon.localScale.x, active ? 1f : 0f));
+			Tweens.TweenManager.AddTween (icon.gameObject, "scale", true, false, 0.3f, Tweens.TweenEasing.EaseInOutCubic, Tweens.Tween.CreateStepScale2D (icon, icon.localScale.x, active ? 1f : 0f));
 		}
 
 		private void ToggleGlow (bool active) {
-			Tweens.TweenManager.AddTween (glow.gameObject, "scale", true, false, 0.3f, Tweens.TweenEasing.easeInOutCubic, Tweens.Tween.CreateStepScale2D (glow, glow.localScale.x, active ? 1f : 0f));
+			Tweens.TweenManager.AddTween (glow.gameObject, "scale", true, false, 0.3f, Tweens.TweenEasing.EaseInOutCubic, Tweens.Tween.CreateStepScale2D (glow, glow.localScale.x, active ? 1f : 0f));
 		}
 	}
 }

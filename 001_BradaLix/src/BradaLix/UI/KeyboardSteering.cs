@@ -36,7 +36,7 @@ namespace BradaLix.UI {
 		}
 
 		private void ToggleButton (bool active) {
-			Tweens.TweenManager.AddTween (button.gameObject, "scale", true, false, 0.3f, Tweens.TweenEasing.easeInOutCubic, Tweens.Tween.CreateStepScale2D (button, button.localScale.x, active ? 1f : 0f));
+			Tweens.TweenManager.AddTween (button.gameObject, "scale", true, false, 0.3f, Tweens.TweenEasing.EaseInOutCubic, Tweens.Tween.CreateStepScale2D (button, button.localScale.x, active ? 1f : 0f));
 		}
 
 		private void Update () {

@@ -40,7 +40,7 @@ namespace BradaLix.UI
                     var icon = transform.Find("Icon/Checked").GetComponent<Image>();
 
                     Tweens.TweenManager.AddTween(gameObject, "check", true, false, 0.3f,
-                        Tweens.TweenEasing.ELASTIC_OUT, Tweens.Tween.CreateStepTint(icon,
+                        Tweens.TweenEasing.EaseOutElastic, Tweens.Tween.CreateStepTint(icon,
                         icon.color, value ? Color.white : Extensions.whiteInvisible));
 
                     checkedValue = value;

@@ -49,7 +49,7 @@ namespace BradaLix.UI {
 				true,
 				false,
 				0.3f,
-				TweenEasing.OutBack,
+				TweenEasing.EaseOutBack,
 				Tween.CreateStepScale2D(transform, transform.localScale.x, 1f),
 				null
 			);
@@ -67,7 +67,7 @@ namespace BradaLix.UI {
 				true,
 				false,
 				0.3f,
-				TweenEasing.OutBack,
+				TweenEasing.EaseOutBack,
 				Tween.CreateStepScale2D(transform, transform.localScale.x, 0f),
 				Tween.CreateCompleteToggleActive(gameObject, false)
 			);

@@ -15,14 +15,14 @@ namespace BradaLix.UI {
 		/// the same 0.2 seconds.
 		/// </summary>
 		private const float openDuration = 0.2f;
-		private const Tweens.TweenEasing openEasing = Tweens.TweenEasing.easeOutCubic;
+		private const Tweens.TweenEasing openEasing = Tweens.TweenEasing.EaseOutCubic;
 
 		/// <summary>
 		/// Page slide duration, also reused as the length of the theme and menu audio crossfade on
 		/// open and hide.
 		/// </summary>
 		private const float navigateDuration = 0.3f;
-		private const Tweens.TweenEasing navigateEasing = Tweens.TweenEasing.easeInOutQuad;
+		private const Tweens.TweenEasing navigateEasing = Tweens.TweenEasing.EaseInOutQuad;
 
 		[Header ("Prefabs:")]
 		[SerializeField] private RectTransform dividerPrefab;

@@ -180,7 +180,7 @@ namespace BradaLix.UI
                         var tween = Tweens.Tween.CreateStepTranslate(content, fromPosition, toPosition);
 
                         Tweens.TweenManager.AddTween(content.gameObject, "horizontalScroll", true, false,
-                             animateDuration, Tweens.TweenEasing.QUAD_OUT, tween, null);
+                             animateDuration, Tweens.TweenEasing.EaseOutQuad, tween, null);
                     }
                     else
                     {
@@ -214,11 +214,11 @@ namespace BradaLix.UI
                 // Each arrow scales to 0 at its end of the carousel, so it is hidden instead of
                 // disabled.
                 Tweens.TweenManager.AddTween(slideLeftButton.gameObject, "scale", true, false, 0.2f,
-                    Tweens.TweenEasing.ELASTIC_OUT, Tweens.Tween.CreateStepScale2D(slideLeftButton,
+                    Tweens.TweenEasing.EaseOutElastic, Tweens.Tween.CreateStepScale2D(slideLeftButton,
                     slideLeftButton.localScale.x, to <= 0 ? 0f : 1f));
 
                 Tweens.TweenManager.AddTween(slideRightButton.gameObject, "scale", true, false, 0.2f,
-                    Tweens.TweenEasing.ELASTIC_OUT, Tweens.Tween.CreateStepScale2D(slideRightButton,
+                    Tweens.TweenEasing.EaseOutElastic, Tweens.Tween.CreateStepScale2D(slideRightButton,
                     slideRightButton.localScale.x, to >= content.childCount - 1 ? 0f : 1f));
             }
 

@@ -21,7 +21,7 @@ namespace BradaLix.UI {
 		public static readonly Color32 infoColor = new Color32 (33, 150, 243, 255);
 
 		private const float animateDuration = 0.3f;
-		private const TweenEasing animateEasing = TweenEasing.easeInOutCubic;
+		private const TweenEasing animateEasing = TweenEasing.EaseInOutCubic;
 
 		/// <summary>
 		/// The visual height offset. Animated.
@@ -146,7 +146,7 @@ namespace BradaLix.UI {
 		private void FadeTo (float to) {
 			CanvasGroup cg = base.GetComponent<CanvasGroup> ();
 
-			Tweens.TweenManager.AddTween (base.gameObject, "fade", true, false, Toast.animateDuration, Tweens.TweenEasing.linear, Tweens.Tween.CreateStepAlpha (cg, cg.alpha, to));
+			Tweens.TweenManager.AddTween (base.gameObject, "fade", true, false, Toast.animateDuration, Tweens.TweenEasing.Linear, Tweens.Tween.CreateStepAlpha (cg, cg.alpha, to));
 		}
 
 		private void Show () {
@@ -164,7 +164,7 @@ namespace BradaLix.UI {
 		}
 
 		private void Hide () {
-			Tweens.TweenManager.AddTween (base.gameObject, "hide", true, false, Toast.animateDuration, Tweens.TweenEasing.linear, null, delegate {
+			Tweens.TweenManager.AddTween (base.gameObject, "hide", true, false, Toast.animateDuration, Tweens.TweenEasing.Linear, null, delegate {
 				Transform parent = base.transform.parent;
 				// Every later sibling moves up one block before this toast is destroyed, closing
 				// the gap in the stack.

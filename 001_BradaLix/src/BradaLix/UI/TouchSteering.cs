@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using BradaLix.UI.Menu;
 
@@ -38,7 +37,7 @@ namespace BradaLix.UI {
 			// The tween runs only when visibility changes, so repeated calls do not restart the
 			// scale animation.
 			if (directionButtonsVisibility [index] != active) {
-				Tweens.TweenManager.AddTween (t.gameObject, "scale", true, false, 0.3f, Tweens.TweenEasing.easeInOutCubic, Tweens.Tween.CreateStepScale2D (t, t.localScale.x, active ? 1f : 0f));
+				Tweens.TweenManager.AddTween (t.gameObject, "scale", true, false, 0.3f, Tweens.TweenEasing.EaseInOutCubic, Tweens.Tween.CreateStepScale2D (t, t.localScale.x, active ? 1f : 0f));
 				directionButtonsVisibility [index] = active;
 			}
 		}
@@ -112,7 +111,7 @@ namespace BradaLix.UI {
 		}
 
 		private void ToggleButton (bool active) {
-			Tweens.TweenManager.AddTween (button.gameObject, "scale", true, false, 0.3f, Tweens.TweenEasing.easeInOutCubic, Tweens.Tween.CreateStepScale2D (button, button.localScale.x, active ? 1f : 0f));
+			Tweens.TweenManager.AddTween (button.gameObject, "scale", true, false, 0.3f, Tweens.TweenEasing.EaseInOutCubic, Tweens.Tween.CreateStepScale2D (button, button.localScale.x, active ? 1f : 0f));
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace BradaLix.UI
       // full height in 0.2s.
       float initialScale = transform.localScale.y;
 
-      TweenManager.AddTween(gameObject, "scale", true, false, 0.2f, TweenEasing.InCubic, delegate(float delta, float spent)
+      TweenManager.AddTween(gameObject, "scale", true, false, 0.2f, TweenEasing.EaseInCubic, delegate(float delta, float spent)
       {
         float value = Mathf.Lerp(initialScale, 1f, delta);
         transform.localScale = new Vector3(1f, value, 1f);
@@ -43,7 +43,7 @@ namespace BradaLix.UI
       // Scale away
       var initialScale = transform.localScale.y;
 
-      TweenManager.AddTween(gameObject, "scale", true, false, 0.2f, TweenEasing.InCubic, delegate(float delta, float spent)
+      TweenManager.AddTween(gameObject, "scale", true, false, 0.2f, TweenEasing.EaseInCubic, delegate(float delta, float spent)
       {
         float value = Mathf.Lerp(initialScale, 0f, delta);
         transform.localScale = new Vector3(1f, value, 1f);

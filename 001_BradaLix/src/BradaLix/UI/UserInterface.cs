@@ -100,7 +100,7 @@ namespace BradaLix.UI
 		{
 			if (instance.loader.isOpened) instance.loader.Hide();
 			else if (menu.isOpened) menu.Escape();
-			else menu.Open("quit");
+			else menu.Open("quit", 0);
 		}
     }
 
@@ -125,21 +125,21 @@ namespace BradaLix.UI
     public void OnSettingsClick()
     {
 			// Open menu
-			menu.Open("settings");
+			menu.Open("settings", 0);
       PlayAudioClick();
 		}	
 		
 		public void OnInventoryClick()
 		{
 			// Open menu
-			menu.Open("inventory");
+			menu.Open("inventory", 0);
 			PlayAudioClick();
 		}
 		
 		public void OnStoreClick()
 		{
 			// Open menu
-			menu.Open("earnings");
+			menu.Open("earnings", 0);
 			PlayAudioClick();
 		}
 
@@ -383,12 +383,12 @@ namespace BradaLix.UI
     void PulseStorePlusIcon() 
     {
       // Scale animation
-      TweenManager.AddTween(storePlusIcon.gameObject, "pulse", true, false, 0.4f, TweenEasing.InCubic, Tween.CreateStepScale2D(storePlusIcon, storePlusIcon.localScale.x, 1.4f), delegate
+      TweenManager.AddTween(storePlusIcon.gameObject, "pulse", true, false, 0.4f, TweenEasing.EaseInCubic, Tween.CreateStepScale2D(storePlusIcon, storePlusIcon.localScale.x, 1.4f), delegate
       {
-        TweenManager.AddTween(storePlusIcon.gameObject, "pulse", true, false, 1f, TweenEasing.InCubic, Tween.CreateStepScale2D(storePlusIcon, storePlusIcon.localScale.x, 1f), null);
+        TweenManager.AddTween(storePlusIcon.gameObject, "pulse", true, false, 1f, TweenEasing.EaseInCubic, Tween.CreateStepScale2D(storePlusIcon, storePlusIcon.localScale.x, 1f), null);
 
         // Rotate animation
-        TweenManager.AddTween(storePlusIcon.gameObject, "rotate", true, false, 2f, TweenEasing.InCubic, delegate (float delta, float spent)
+        TweenManager.AddTween(storePlusIcon.gameObject, "rotate", true, false, 2f, TweenEasing.EaseInCubic, delegate (float delta, float spent)
         {
           // delta runs from 0 to 1, giving 0 to 360 degrees around -z.
           storePlusIcon.eulerAngles = Vector3.back * delta * 360f; 

@@ -19,8 +19,8 @@ namespace BradaLix.UI.Menu
         private void Blink()
         {
             var group = GetComponent<CanvasGroup>();
-            TweenManager.AddTween(gameObject, "blink", true, false, 1.0f, TweenEasing.InOutCubic, Tween.CreateStepAlpha(group, group.alpha, 0.5f), () => {
-                TweenManager.AddTween(gameObject, "blink", true, false, 1.0f, TweenEasing.InQuad, Tween.CreateStepAlpha(group, group.alpha, 1.0f), Blink);
+            TweenManager.AddTween(gameObject, "blink", true, false, 1.0f, TweenEasing.EaseInOutCubic, Tween.CreateStepAlpha(group, group.alpha, 0.5f), () => {
+                TweenManager.AddTween(gameObject, "blink", true, false, 1.0f, TweenEasing.EaseInQuad, Tween.CreateStepAlpha(group, group.alpha, 1.0f), Blink);
             });
         }
         

@@ -19,7 +19,7 @@ namespace BradaLix.UI.Menu
         public void FadeOut(UnityAction onComplete = null)
         {
             var group = GetComponent<CanvasGroup>();
-            TweenManager.AddTween(gameObject, "fadeOut", true, false, 0.2f, TweenEasing.InQuad, Tween.CreateStepAlpha(group, group.alpha, 0.0f), onComplete);
+            TweenManager.AddTween(gameObject, "fadeOut", true, false, 0.2f, TweenEasing.EaseInQuad, Tween.CreateStepAlpha(group, group.alpha, 0.0f), onComplete);
         }
 
         public void SetTitle(string value)

@@ -28,7 +28,7 @@ namespace BradaLix.UI.Menu
             var nextPosition = rectTransform.anchoredPosition;
             // Moves the row sideways by the window width so that it leaves the screen.
             nextPosition.x = Window.width;
-            TweenManager.AddTween(gameObject, "slideOut", true, false, 0.2f, TweenEasing.InQuad, Tween.CreateStepTranslate(rectTransform, previousPosition, nextPosition), onComplete);
+            TweenManager.AddTween(gameObject, "slideOut", true, false, 0.2f, TweenEasing.EaseInQuad, Tween.CreateStepTranslate(rectTransform, previousPosition, nextPosition), onComplete);
         }
         
         /// <summary>

@@ -1,6 +1,5 @@
 using BradaLix.Collections;
 using BradaLix.Social;
-using BradaLix.Tools;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -180,7 +179,7 @@ namespace BradaLix.UI.Menu
 				sections.Calculate();
 				break;
 			}
-			UserInterface.instance.menu.SetToolbar(Localization.Get("settings_" + page));
+			UserInterface.instance.menu.SetToolbar(Localization.Get("settings_" + page), true);
 		}
 
 		public void OnSoundsClick()

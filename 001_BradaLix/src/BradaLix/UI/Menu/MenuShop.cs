@@ -346,7 +346,7 @@ namespace BradaLix.UI.Menu {
 				var machines = panel.Find("Machines").GetComponent<Slider>();
 				// Previous card returns to its plain owned state before the new one is marked
 				// equipped.
-				machines.GetElement(previous).GetComponent<MenuMachineCard>().SetButton(true);
+				machines.GetElement(previous).GetComponent<MenuMachineCard>().SetButton(true, false);
 				element.SetButton(true, true);
 
 				// Spawns the newly equipped machine in the world.

@@ -74,7 +74,7 @@ namespace BradaLix.UI.Menu {
 				Environments.instance.Equip(environment);
 				var missions = GetPageLayout(pagePanel) as Slider;
 				// The previous world's card is reset before marking the new one.
-				missions.GetElement(previous).GetComponent<MenuEnvironmentCard>().SetButton(true);
+				missions.GetElement(previous).GetComponent<MenuEnvironmentCard>().SetButton(true, false);
 				element.SetButton(true, true);
 
 				// Loads the chosen world after equipping it.
