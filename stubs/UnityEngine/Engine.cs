@@ -17,7 +17,7 @@ namespace UnityEngine
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Component> components = new List<Component>();
-		internal static readonly List<(Object obj, float at)> pendingDestroys = new List<(Object, float)>();
+		internal static readonly List<Object> pendingDestroys = new List<Object>();
 		internal static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
 		internal static readonly Dictionary<string, Object> placeholders = new Dictionary<string, Object>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
@@ -78,12 +78,11 @@ namespace UnityEngine
 
 		static void ApplyDestroys()
 		{
-			for (int rounds = 0; pendingDestroys.Count > 0 && rounds < 10; rounds++)
+			while (pendingDestroys.Count > 0)
 			{
-				var due = pendingDestroys.FindAll(p => p.at <= Time.time);
-				if (due.Count == 0) break;
-				pendingDestroys.RemoveAll(p => p.at <= Time.time);
-				foreach (var (obj, _) in due)
+				var due = pendingDestroys.ToArray();
+				pendingDestroys.Clear();
+				foreach (var obj in due)
 				{
 					if (obj is GameObject g) DestroyGameObject(g);
 					else if (obj is Transform t) DestroyGameObject(t.gameObject);

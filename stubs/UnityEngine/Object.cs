@@ -33,13 +33,7 @@ namespace UnityEngine
 		/// Deep copy of the whole hierarchy: every child and component; fields that point inside it are moved to the copies.
 		public static Object Instantiate(Object original)
 		{
-			var root = original as GameObject ?? (original as Component)?.gameObject;
-			if (root is null)
-			{
-				var asset = (Object)original.MemberwiseClone();
-				asset.objectName = original.objectName + "(Clone)";
-				return asset;
-			}
+			var root = original as GameObject ?? ((Component)original).gameObject;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			var copy = CloneTree(root, null, map);
 			copy.objectName = root.objectName + "(Clone)";
@@ -50,10 +44,10 @@ namespace UnityEngine
 			return (Object)map[original];
 		}
 
-		public static void Destroy(Object obj) => Destroy(obj, 0f);
-		public static void Destroy(Object obj, float t)
+		/// Applied at the end of the frame.
+		public static void Destroy(Object obj)
 		{
-			if (obj) Engine.pendingDestroys.Add((obj, Time.time + t));
+			if (obj) Engine.pendingDestroys.Add(obj);
 		}
 
 		static GameObject CloneTree(GameObject source, Transform parent, Dictionary<object, object> map)

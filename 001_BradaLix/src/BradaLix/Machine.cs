@@ -18,8 +18,8 @@ namespace BradaLix
     /// </summary>
     public sealed class Machine : MonoBehaviour
     {
-        // One metre is 10 units, so a tile is 8 m.
-        const float metre = 10f;
+        // One metre is 20 units, so a tile is 4 m.
+        const float metre = 20f;
         // Brings the models' engine forces to the game's scale: rhinarium's 22500 / 3934 × 4 is
         // about 22.9 m/s², against the highlands' gravity of 9.78.
         const float engineScale = 4f;
@@ -211,9 +211,15 @@ namespace BradaLix
             velocity = Vector2.zero;
         }
 
+        /// <summary>
+        /// A wasted machine stays frozen until it is healed.
+        /// </summary>
         public void Unfreeze()
         {
-            isFrozen = false;
+            if(!isWasted)
+            {
+                isFrozen = false;
+            }
         }
 
         public void PauseForUI()

@@ -6,19 +6,15 @@ namespace Billing
 {
 	public static class BillingClient
 	{
-		private static bool connected = false;
 		private static HashSet<string> paidSkus = new HashSet<string>();
 		private static List<Purchase> unconsumed = new List<Purchase>();
 
-		public static bool isConnected
-		{
-			get { return connected; }
-		}
-
+		/// <summary>
+		/// The store is always there and lets this device pay.
+		/// </summary>
 		public static bool Connect()
 		{
-			connected = true;
-			return connected;
+			return true;
 		}
 
 		/// <summary>
@@ -65,11 +61,10 @@ namespace Billing
 		}
 
 		/// <summary>
-		/// Test hook: forgets the marks, the unconsumed purchases and the connection.
+		/// Test hook: forgets the marks and the unconsumed purchases.
 		/// </summary>
 		public static void Reset()
 		{
-			connected = false;
 			paidSkus.Clear();
 			unconsumed.Clear();
 		}

@@ -53,6 +53,10 @@ namespace BradaLix.UI {
 			this.axisVertical = 0f;
 		}
 
+		public void OnButtonClick () {
+			EnterBuilding ();
+		}
+
 		public void OnDirectionDown (string name) {
 			float horizontal = 0;
 			Drill.Direction value = Drill.Direction.none;
