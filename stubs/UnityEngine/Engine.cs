@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
@@ -144,6 +143,7 @@ namespace UnityEngine
 		}
 
 		/// Calls a method by name (private too) with no argument or the one given, as SendMessage does.
+		/// As in Unity, an exception is logged (standard error) and the frame goes on.
 		internal static void Call(MonoBehaviour b, string name, object value = null)
 		{
 			var type = b.GetType();
@@ -161,7 +161,7 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				Console.Error.WriteLine($"{type.Name}.{name}: {e.InnerException}");
 			}
 		}
 	}
