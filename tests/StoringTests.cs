@@ -1,29 +1,11 @@
 using System.IO;
 using Storing;
 using Storing.Collections;
+using BradaLix.Collections;
 using Xunit;
 
 public class StoringTests
 {
-    class Purse : Countables64
-    {
-        public static int seeded;
-        public Purse() : base("purse") { }
-        protected override void OnCreate() { seeded++; Add(Bake("diamond", 10L), Bake("coin", 100L)); }
-    }
-
-    class Garage : Equippables
-    {
-        public Garage() : base("garage") { }
-        protected override void OnCreate() { Add(Bake("a", ".", true), Bake("b", ".", false), Bake("x_f", "-", false), Bake("x_g", "-", false)); }
-    }
-
-    class Shop : Upgradables
-    {
-        public Shop() : base("shop") { }
-        protected override void OnCreate() { for (int i = 1; i <= 3; i++) Add(Bake("speed_" + i, "speed", i, false)); }
-    }
-
     static void NewFolder() => VirtualCollection.folder = Directory.CreateTempSubdirectory().FullName;
 
     [Fact]
@@ -48,47 +30,57 @@ public class StoringTests
     }
 
     [Fact]
-    public void BalancesSeedOnceAndTakeOnlyWhatIsThere()
+    public void NewPlayerBalancesSeedOnceAndTakeOnlyWhatIsThere()
     {
         NewFolder();
-        Purse.seeded = 0;
-        var purse = new Purse();
-        Assert.Equal(10L, purse.GetBalance("diamond"));
-        Assert.Throws<InsufficientBalanceException>(() => purse.Take("diamond", 11L));
-        purse.Take("coin", 30L);
-        purse.Give("diamond", 5L);
-        var reopened = new Purse();
-        Assert.Equal(15L, reopened.GetBalance("diamond"));
-        Assert.Equal(70L, reopened.GetBalance("coin"));
-        Assert.Equal(1, Purse.seeded);
+        Assert.Equal(10L, Currencies.instance.GetBalance("diamond"));
+        Assert.Throws<InsufficientBalanceException>(() => Currencies.instance.Take("coin", 101L));
+        Assert.Equal(100L, Currencies.instance.GetBalance("coin"));
+        Currencies.instance.Take("coin", 30L);
+        Assert.Equal(70L, new Currencies().GetBalance("coin"));
     }
 
     [Fact]
-    public void OneEquippedPerGroupButFeaturesStayEquipped()
+    public void OneMachineEquippedButFeaturesStayEquipped()
     {
         NewFolder();
-        var garage = new Garage();
-        Assert.Equal("a", garage.GetEquipped("."));
-        Assert.False(garage.IsOwned("b"));
-        garage.Own("b");
-        garage.Equip("b");
-        garage.Equip("x_f");
-        garage.Equip("x_g");
-        var reopened = new Garage();
-        Assert.True(reopened.IsOwned("b"));
-        Assert.Equal("b", reopened.GetEquipped("."));
-        Assert.False(reopened.IsEquipped("a"));
-        Assert.True(reopened.IsEquipped("x_f") && reopened.IsEquipped("x_g"));
+        Assert.True(Environments.instance.IsEquipped("highlands") && Environments.instance.IsOwned("highlands"));
+        Assert.True(Machines.instance.IsEquipped("rhinarium") && Machines.instance.IsOwned("rhinarium"));
+        Machines.instance.Equip("nematode");
+        Assert.False(Machines.instance.IsEquipped("rhinarium"));
+        Assert.Equal("nematode", Machines.instance.GetEquipped("."));
+        MachineFeatures.instance.Equip("rhinarium_fuel_bio");
+        MachineFeatures.instance.Equip("rhinarium_drill_titan");
+        Assert.True(MachineFeatures.instance.IsEquipped("rhinarium_fuel_bio") && MachineFeatures.instance.IsEquipped("rhinarium_drill_titan"));
     }
 
     [Fact]
-    public void GroupLevelGoesUp()
+    public void UpgradeLevelGoesUpAndRewardsCountAndStamp()
     {
         NewFolder();
-        var shop = new Shop();
-        Assert.Equal(0, shop.GetLevelOfGroup("speed"));
-        shop.SetLevelOfGroup("speed", shop.GetLevelOfGroup("speed") + 1);
-        shop.SetLevelOfGroup("speed", shop.GetLevelOfGroup("speed") + 1);
-        Assert.Equal(2, new Shop().GetLevelOfGroup("speed"));
+        MachineUpgrades.instance.SetLevelOfGroup("rhinarium_drill_speed", 2);
+        Assert.Equal(2, MachineUpgrades.instance.GetLevelOfGroup("rhinarium_drill_speed"));
+        Assert.Equal(-0.5f, MachineUpgrades.instance.GetValue("rhinarium", "drill_speed"));
+        Rewards.instance.Give("facebook_login");
+        Assert.Equal(1, Rewards.instance.GetTimesGiven("facebook_login"));
+        Assert.False(string.IsNullOrEmpty(Rewards.instance.GetLastTimestamp("facebook_login")));
+        Assert.Equal(35L, Currencies.instance.GetBalance("diamond"));
+    }
+
+    [Fact]
+    public void KeyValuesComeBackFromDisk()
+    {
+        NewFolder();
+        KeyValues.Set("score", 1234L);
+        KeyValues.Set("tutorial", 3);
+        KeyValues.Set("invert_axis", true);
+        KeyValues.Set("discoveries", "earth_16,earth_17");
+        var reopened = new KeyValueCollection();
+        Assert.Equal("1234", reopened.Get("score"));
+        Assert.Equal("3", reopened.Get("tutorial"));
+        Assert.Equal("true", reopened.Get("invert_axis"));
+        Assert.Equal("earth_16,earth_17", reopened.Get("discoveries"));
+        Assert.Equal(1234L, KeyValues.GetAsLong("score"));
+        Assert.True(KeyValues.GetAsBool("invert_axis"));
     }
 }
