@@ -112,6 +112,10 @@ public class TextTests
 			Assert.Equal(Texts("ru")["tutorial_title_0"], Shown("Tutorial/Step-0/Title"));
 			Boot(null, SystemLanguage.German, 0);
 			Assert.Equal("en", Localization.language);
+			// A key the file lacks is not there, and reads as itself.
+			Assert.True(Localization.Has("tutorial_title_0"));
+			Assert.False(Localization.Has("no_such_key"));
+			Assert.Equal("no_such_key", Localization.Get("no_such_key"));
 		}
 		finally
 		{

@@ -36,7 +36,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
 		Return = 13,
 		Escape = 27,
 		Space = 32,
@@ -54,7 +53,6 @@ namespace UnityEngine
 		French = 14,
 		German = 15,
 		Russian = 30,
-		Spanish = 34,
-		Unknown = 42
+		Spanish = 34
 	}
 }

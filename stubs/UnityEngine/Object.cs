@@ -144,7 +144,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform => transformComponent;
-		public GameObject gameObject => this;
 		public bool activeSelf => active;
 		public bool activeInHierarchy => active && !asset && (transformComponent.parentTransform is null || transformComponent.parentTransform.gameObject.activeInHierarchy);
 

@@ -185,8 +185,7 @@ namespace BradaLix
 			this.slug= slug;
 			model= Environments.models[slug];
 			concreteSprite= Pelbelor.Sprite(model.concreteResource);
-			holesSprites= new Sprite[7];
-			for(int i= 0; i < holesSprites.Length; i ++) holesSprites[i]= Pelbelor.Sprite("Tiles/"+ model.nature +"/Hole-"+ i);
+			holesSprites= Pelbelor.Sprites("Tiles/"+ model.nature +"/Holes");
 			drillIdleAudioClip= Pelbelor.AudioClip("Tiles/"+ model.nature +"/Drill-Idle");
 			artifactAudioClip= Pelbelor.AudioClip("Tiles/"+ model.nature +"/Artifact");
 
