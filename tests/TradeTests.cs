@@ -19,13 +19,6 @@ public class TradeTests
 	static void Boot(long coins = 0)
 	{
 		Start.Scene.Boot(Directory.CreateTempSubdirectory("trade").FullName, Path.Combine(AppContext.BaseDirectory, "Resources"));
-		if (Environment.equipped == null)
-		{
-			Localization.Load();
-			Environment.Create("highlands");
-			Machine.Create("rhinarium");
-			UserInterface.instance.SetSteering(Human.steering);
-		}
 		Start.Scene.Frames(400);
 		BillingClient.Reset();
 		Purse.Give("coin", coins);

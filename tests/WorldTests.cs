@@ -15,13 +15,6 @@ public class WorldTests
 	{
 		data = data ?? Directory.CreateTempSubdirectory("world").FullName;
 		Start.Scene.Boot(data, Path.Combine(AppContext.BaseDirectory, "Resources"));
-		if (Environment.equipped == null)
-		{
-			Localization.Load();
-			Environment.Create("highlands");
-			Machine.Create("rhinarium");
-			UserInterface.instance.SetSteering(Human.steering);
-		}
 		Start.Scene.Frames(400);
 		return data;
 	}
