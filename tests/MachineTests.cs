@@ -141,6 +141,7 @@ public class MachineTests
 		Assert.True(M.isWasted && UserInterface.instance.dialog.isVisible);
 		long diamonds = Currencies.instance.GetBalance("diamond");
 		Start.Scene.Click("Dialog/Content/Buttons/Pay");
+		Start.Scene.Click("Dialog/Content/Buttons/Pay");
 		Assert.False(M.isWasted);
 		Assert.Equal(50f, M.hull);
 		Assert.Equal(diamonds - 5, Currencies.instance.GetBalance("diamond"));
@@ -163,6 +164,38 @@ public class MachineTests
 		Assert.True(Human.UseGadget("teleporter"));
 		Start.Scene.Frames(60);
 		Assert.Equal((column, -1), (M.absoluteX, M.absoluteY));
+	}
+
+	// The hidden reset (seven taps on Sounds) and the teleporter each end a drill in progress: the
+	// drill's tween no longer carries the machine back, and the tile is dug.
+	[Fact]
+	public void AResetOrATeleportDuringADrillEndsTheDrillOnTheSurface()
+	{
+		Boot();
+		int column = M.absoluteX;
+		foreach (bool teleport in new[] { false, true })
+		{
+			StandOverSolidColumn();
+			int x = M.absoluteX;
+			Hold(KeyCode.DownArrow, 2);
+			Assert.True(M.drill.hasTile);
+			if (teleport)
+			{
+				Gadgets.instance.Give("teleporter", 1);
+				Assert.True(Human.UseGadget("teleporter"));
+				Start.Scene.Frames(60);
+			}
+			else
+			{
+				Start.Scene.Click("Indicators/Settings");
+				for (int i = 0; i < 7; i++) Start.Scene.Click("Sounds");
+				Start.Scene.Click("Menu/Toolbar/Back");
+				Start.Scene.Frames(2);
+			}
+			Assert.False(M.drill.hasTile);
+			Assert.True(Environment.equipped.IsTunnel(0, x, 0));
+			Assert.Equal((column, -1), (M.absoluteX, M.absoluteY));
+		}
 	}
 
 	[Fact]

@@ -136,6 +136,30 @@ public class StartTests
 		Drills(18, () => Key(KeyCode.DownArrow, true), () => Key(KeyCode.DownArrow, false));
 	}
 
+	// With Invert-Axis on in the settings, the joystick's handle pulled left drills the machine's
+	// right side.
+	[Fact]
+	public void InvertedJoystickDrillsTheMirroredSide()
+	{
+		Boot();
+		Until(() => !Scene.ui.loader.isOpened);
+		Scene.Click("Indicators/Settings");
+		Scene.Click("Invert-Axis");
+		Scene.Click("Menu/Toolbar/Back");
+		Until(() => !Scene.ui.menu.isOpened);
+		Drills(14, () => { Scene.Press("joystick/Handle"); Scene.MovePointer(0f, -300f); }, () => { Scene.MovePointer(0f, 300f); Scene.Release("joystick/Handle"); });
+		Environment.equipped.GetTile(0, 13, 0).sort = 16;
+		Environment.equipped.GetTile(0, 15, 0).sort = 16;
+		Scene.Frames(2);
+		Scene.Press("joystick/Handle");
+		Scene.MovePointer(-300f, 0f);
+		Until(() => M.drill.hasTile, 60);
+		Scene.MovePointer(300f, 0f);
+		Scene.Release("joystick/Handle");
+		Until(() => !M.drill.hasTile, 300);
+		Assert.Equal((15, 0), (M.absoluteX, M.absoluteY));
+	}
+
 	[Fact]
 	public void ConsoleSecondRunComesBackToTheFirstRunsBalancesAndMachine()
 	{

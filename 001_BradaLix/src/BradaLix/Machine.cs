@@ -8,6 +8,7 @@ using BradaLix.Collections;
 using BradaLix.MachineParts;
 using BradaLix.Transactions;
 using BradaLix.UI;
+using Tweens;
 
 namespace BradaLix
 {
@@ -272,10 +273,22 @@ namespace BradaLix
         }
 
         /// <summary>
-        /// Back to the surface start, standing still.
+        /// Back to the surface start, standing still. A drill in progress ends first, so its tween
+        /// no longer moves the machine; a teleporting machine stays frozen.
         /// </summary>
         public void Reset()
         {
+            if(drill.hasTile)
+            {
+                gameObject.StopTween("drill");
+                drill.OnComplete();
+
+                if(body.isTeleporting)
+                {
+                    Freeze();
+                }
+            }
+
             transform.position = new Vector3(Collisions.GetX(startColumn), Collisions.GetY(-1), transform.position.z);
             velocity = Vector2.zero;
             collisions.Reset();
@@ -351,8 +364,17 @@ namespace BradaLix
             }
         }
 
+        /// <summary>
+        /// Only a wasted machine is healed and charged, so a second click during the dialog's hide
+        /// pays nothing.
+        /// </summary>
         public void HealPay()
         {
+            if(!isWasted)
+            {
+                return;
+            }
+
             try
             {
                 model.healer.Proceed("healer:" + slug);
@@ -508,7 +530,7 @@ namespace BradaLix
 
         /// <summary>
         /// Tells the steering which sides can be drilled now (a touching solid tile that Drill
-        /// accepts) and drills the held one.
+        /// accepts), in its own frame (mirrored when the axis is inverted), and drills the held one.
         /// </summary>
         private void UpdateDrilling()
         {
@@ -521,7 +543,7 @@ namespace BradaLix
 
                 if(UserInterface.instance.steering != null)
                 {
-                    UserInterface.instance.steering.ToggleDirection(direction, active);
+                    UserInterface.instance.steering.ToggleDirection(Human.invertAxis ? Steering.Invert(direction) : direction, active);
                 }
 
                 if(active && direction == axisDirection)
