@@ -164,6 +164,9 @@ public class StartTests
 	public void ConsoleSecondRunComesBackToTheFirstRunsBalancesAndMachine()
 	{
 		string data = Directory.CreateTempSubdirectory("start").FullName;
+		// Quit before any frame: the levels' Start has made their files when the pause saves them.
+		Run(data, "quit");
+		Assert.True(File.Exists(Path.Combine(data, "files", "highlands_0")));
 		// Mutes, picks the keyboard, drives to the recharge station, pays for fuel, drives back a bit.
 		string first = Run(data, "frames 700; click Indicators/Settings; click Sounds; click Steering; click Tile-keyboard/keyboard/Button; frames 30; "
 			+ "click Menu/Toolbar/Back; frames 30; key down RightArrow; frames 100; key up RightArrow; frames 60; show; "

@@ -35,12 +35,7 @@ namespace UnityEngine
 		{
 			Time.Advance(deltaTime);
 			var snapshot = components.ToArray();
-			foreach (var c in snapshot)
-				if (c is MonoBehaviour b && b.live && !b.started && !b.destroyed)
-				{
-					b.started = true;
-					Call(b, "Start");
-				}
+			StartAll(snapshot);
 			foreach (var c in snapshot)
 				if (c is MonoBehaviour b && b.live && b.started && !b.destroyed) Call(b, "Update");
 			foreach (var c in snapshot)
@@ -51,8 +46,10 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
+		/// As in Unity, a pause reaches no behaviour whose Start has not run: pending Starts run first.
 		public static void Pause(bool paused)
 		{
+			StartAll(components.ToArray());
 			foreach (var c in components.ToArray())
 				if (c is MonoBehaviour b && !b.destroyed && b.gameObject.activeInHierarchy) Call(b, "OnApplicationPause", paused);
 		}
@@ -73,6 +70,16 @@ namespace UnityEngine
 			Input.Reset();
 			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 			AudioListener.volume = 1f;
+		}
+
+		static void StartAll(Component[] snapshot)
+		{
+			foreach (var c in snapshot)
+				if (c is MonoBehaviour b && b.live && !b.started && !b.destroyed)
+				{
+					b.started = true;
+					Call(b, "Start");
+				}
 		}
 
 		static void ApplyDestroys()
