@@ -9,7 +9,8 @@ using Xunit;
 using Environment = BradaLix.Environment;
 
 // The machine (issue 7): driving, flying, drilling into the cargo, the buildings' services, damage,
-// gadgets and its state kept over a restart; played with the keyboard steering.
+// gadgets, its state kept over a restart and the tutorial that follows them; played with the
+// keyboard steering.
 public class MachineTests
 {
 	static Machine M => Machine.equipped;
@@ -196,6 +197,37 @@ public class MachineTests
 			Assert.True(Environment.equipped.IsTunnel(0, x, 0));
 			Assert.Equal((column, -1), (M.absoluteX, M.absoluteY));
 		}
+	}
+
+	// Step 1 at boot, 2 with the first mineral, 3 near the storage, 4 after a sale there, 5 near
+	// the recharge, 6 after a recharge; skipping step 1 stores the end, so a new boot shows none.
+	[Fact]
+	public void TutorialStepsFollowPlayAndSkippingEndsThem()
+	{
+		Boot();
+		var ui = UserInterface.instance;
+		Assert.Equal(0, ui.tutorialStep);
+		StandOverSolidColumn();
+		DrillDown(16);
+		Assert.Equal(1, ui.tutorialStep);
+		foreach (float building in new[] { 0f, 575f })
+		{
+			int step = ui.tutorialStep;
+			M.transform.position = new Vector3(building, Collisions.GetY(-1), 0f);
+			Start.Scene.Frames(2);
+			Assert.Equal(step + 1, ui.tutorialStep);
+			Hold(KeyCode.Space, 1);
+			Assert.Equal(step + 2, ui.tutorialStep);
+		}
+		Assert.True(ui.transform.Find("Tutorial/Step-5").gameObject.activeSelf);
+		Assert.Equal(5, Human.tutorial);
+
+		string data = Boot();
+		Start.Scene.Click("Tutorial/Step-0/Button");
+		Start.Scene.Frames(60);
+		Assert.Equal((-1, -1), (UserInterface.instance.tutorialStep, Human.tutorial));
+		Boot(data);
+		Assert.Equal(-1, UserInterface.instance.tutorialStep);
 	}
 
 	[Fact]

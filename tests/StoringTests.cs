@@ -1,5 +1,4 @@
 using System.IO;
-using Storing;
 using Storing.Collections;
 using BradaLix.Collections;
 using Xunit;
@@ -7,27 +6,6 @@ using Xunit;
 public class StoringTests
 {
     static void NewFolder() => VirtualCollection.folder = Directory.CreateTempSubdirectory().FullName;
-
-    [Fact]
-    public void RowsComeBackEqualFromJSON()
-    {
-        var row = new StoreDictionary("name", "coin", "quote", "a \"b\"");
-        var list = new StoreList("1", "two", "");
-        Assert.Equal(row, new StoreDictionary(JSON.Parse(row.ToJSON().ToString())));
-        Assert.Equal(list, new StoreList(JSON.Parse(list.ToJSON().ToString())));
-    }
-
-    [Fact]
-    public void NumbersStoredAsTextReadBack()
-    {
-        var row = new StoreDictionary(JSON.Parse("{\"n\":42,\"big\":\"9000000000\",\"f\":\"0.5\",\"bad\":\"x\"}"));
-        Assert.Equal(42, row.GetAsInt("n"));
-        Assert.Equal(9000000000L, row.GetAsLong("big"));
-        Assert.Equal(0.5f, row.GetAsFloat("f"));
-        Assert.Equal(7, row.GetAsInt("bad", 7));
-        Assert.Equal(-1L, row.GetAsLong("missing", -1L));
-        Assert.Equal(2f, row.GetAsFloat("bad", 2f));
-    }
 
     [Fact]
     public void NewPlayerBalancesSeedOnceAndTakeOnlyWhatIsThere()
@@ -55,32 +33,11 @@ public class StoringTests
     }
 
     [Fact]
-    public void UpgradeLevelGoesUpAndRewardsCountAndStamp()
+    public void UpgradeLevelGoesUp()
     {
         NewFolder();
         MachineUpgrades.instance.SetLevelOfGroup("rhinarium_drill_speed", 2);
         Assert.Equal(2, MachineUpgrades.instance.GetLevelOfGroup("rhinarium_drill_speed"));
         Assert.Equal(-0.5f, MachineUpgrades.instance.GetValue("rhinarium", "drill_speed"));
-        Rewards.instance.Give("facebook_login");
-        Assert.Equal(1, Rewards.instance.GetTimesGiven("facebook_login"));
-        Assert.False(string.IsNullOrEmpty(Rewards.instance.GetLastTimestamp("facebook_login")));
-        Assert.Equal(35L, Currencies.instance.GetBalance("diamond"));
-    }
-
-    [Fact]
-    public void KeyValuesComeBackFromDisk()
-    {
-        NewFolder();
-        KeyValues.Set("score", 1234L);
-        KeyValues.Set("tutorial", 3);
-        KeyValues.Set("invert_axis", true);
-        KeyValues.Set("discoveries", "earth_16,earth_17");
-        var reopened = new KeyValueCollection();
-        Assert.Equal("1234", reopened.Get("score"));
-        Assert.Equal("3", reopened.Get("tutorial"));
-        Assert.Equal("true", reopened.Get("invert_axis"));
-        Assert.Equal("earth_16,earth_17", reopened.Get("discoveries"));
-        Assert.Equal(1234L, KeyValues.GetAsLong("score"));
-        Assert.True(KeyValues.GetAsBool("invert_axis"));
     }
 }

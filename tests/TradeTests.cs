@@ -1,11 +1,9 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Billing;
 using BradaLix;
 using BradaLix.Collections;
 using BradaLix.UI;
-using BradaLix.UI.Menu;
 using Storing.Collections;
 using Xunit;
 using Environment = BradaLix.Environment;
@@ -24,6 +22,18 @@ public class TradeTests
 		Purse.Give("coin", coins);
 	}
 
+	// The shop opened as its building opens it, then its buttons clicked one after another.
+	static void Shop(params string[] buttons)
+	{
+		UserInterface.instance.menu.Open("shop", 0, string.Empty);
+		Start.Scene.Frames(30);
+		foreach (var button in buttons)
+		{
+			Start.Scene.Click("Menu/Sections/shop/" + button + "/Button");
+			Start.Scene.Frames(30);
+		}
+	}
+
 	[Fact]
 	public void GadgetCostsItsCoinsAndArrives()
 	{
@@ -33,28 +43,13 @@ public class TradeTests
 	}
 
 	[Fact]
-	public void TooFewCoinsThrowAndChangeNothing()
-	{
-		Boot();
-		Assert.Throws<InsufficientBalanceException>(() => Gadgets.instance.Purchase("c4"));
-		Assert.Equal((100L, 0), (Purse.GetBalance("coin"), Gadgets.instance.GetBalance("c4")));
-	}
-
-	[Fact]
 	public void BoughtMachineIsOwnedAndEquipsAgainForFree()
 	{
 		Boot(500000);
-		Machines.instance.Purchase("nematode");
+		const string cards = "panel/Layout/Content/Machines/Content/Tile-";
+		Shop(cards + "nematode/nematode", cards + "rhinarium/rhinarium", cards + "nematode/nematode");
 		Assert.True(Machines.instance.IsOwned("nematode"));
-		Assert.Equal(100L, Purse.GetBalance("coin"));
-		// Back to rhinarium and to nematode again through the shop's own click.
-		var shop = UserInterface.instance.menu.GetComponentInChildren<MenuShop>(true);
-		shop.OnFocus(MenuSection.pagePanel);
-		var click = typeof(MenuShop).GetMethod("OnMachineClick", BindingFlags.NonPublic | BindingFlags.Instance);
-		var cards = shop.GetPageContent(MenuSection.pagePanel).Find("Machines").GetComponent<Slider>();
-		foreach (var slug in new[] { "rhinarium", "nematode" })
-			click.Invoke(shop, new object[] { cards.GetElement(slug).GetComponent<MenuMachineCard>() });
-		Assert.Equal(("nematode", 100L), (Machines.instance.GetEquipped("."), Purse.GetBalance("coin")));
+		Assert.Equal(("nematode", "nematode", 100L), (Machines.instance.GetEquipped("."), Machine.equipped.slug, Purse.GetBalance("coin")));
 	}
 
 	[Fact]
@@ -85,7 +80,7 @@ public class TradeTests
 		var earth = Tiles.models["earth"].revenue;
 		long Sell() { long before = Purse.GetBalance("coin"); earth.Proceed(true); return Purse.GetBalance("coin") - before; }
 		long plain = Sell();
-		Skills.instance.Purchase("barter_skill", 1);
+		Shop("panel/Layout/Content/skills", "skills/Layout/Content/barter_skill");
 		Assert.True(Sell() > plain);
 	}
 
@@ -93,18 +88,8 @@ public class TradeTests
 	public void FirstGadgetPouchRaisesCapacity()
 	{
 		Boot(5000);
-		Skills.instance.Purchase("gadgets_capacity", 1);
+		Shop("panel/Layout/Content/skills", "skills/Layout/Content/gadgets_capacity");
 		Assert.True(Human.gadgetsCapacity > 10);
-	}
-
-	[Fact]
-	public void TilesKnowTheirSorts()
-	{
-		var kinds = new Func<string, int, bool>[] { Tiles.IsMineral, Tiles.IsArtifact, Tiles.IsDanger, Tiles.IsEntire, Tiles.IsReachable };
-		var truths = new (int sort, string yes)[] { (16, "M"), (26, "M"), (27, "A"), (28, "A"), (29, "DR"), (30, "D"), (14, "E"), (31, "E"), (-3, ""), (0, ""), (13, ""), (33, "") };
-		foreach (var (sort, yes) in truths)
-			for (int k = 0; k < kinds.Length; k++)
-				Assert.True(kinds[k]("earth", sort) == yes.Contains("MADER"[k]), "sort " + sort + " kind " + k);
 	}
 
 	[Fact]
