@@ -15,7 +15,6 @@ namespace UnityEngine.Events
 
 		public void RemoveAllListeners() => calls.Clear();
 		protected void Add(Delegate call) => calls.Add(call);
-		protected void Remove(Delegate call) => calls.Remove(call);
 		protected Delegate[] Snapshot => calls.ToArray();
 	}
 
@@ -23,7 +22,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => Add(call);
-		public void RemoveListener(UnityAction call) => Remove(call);
 		public void Invoke()
 		{
 			foreach (UnityAction call in Snapshot) call();
@@ -34,7 +32,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) => Add(call);
-		public void RemoveListener(UnityAction<T0> call) => Remove(call);
 		public void Invoke(T0 arg0)
 		{
 			foreach (UnityAction<T0> call in Snapshot) call(arg0);

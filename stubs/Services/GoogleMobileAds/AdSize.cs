@@ -1,15 +1,11 @@
-// Stands in for Google Mobile Ads' AdSize: a banner's width and height.
+// Stands in for Google Mobile Ads' AdSize: a banner's size, which the stand-in, drawing no banner,
+// does not keep.
 namespace GoogleMobileAds.Api
 {
 	public sealed class AdSize
 	{
-		public int Width { get; private set; }
-		public int Height { get; private set; }
-
 		public AdSize(int width, int height)
 		{
-			Width = width;
-			Height = height;
 		}
 	}
 }

@@ -45,7 +45,7 @@ namespace GoogleMobileAds.Api
 				if (string.IsNullOrEmpty(adUnitId))
 				{
 					if (OnAdFailedToLoad != null)
-						OnAdFailedToLoad(this, new AdFailedToLoadEventArgs() { Message = "Invalid ad unit id" });
+						OnAdFailedToLoad(this, new AdFailedToLoadEventArgs());
 					return;
 				}
 
@@ -72,7 +72,7 @@ namespace GoogleMobileAds.Api
 			AdEvents.Post(() =>
 			{
 				if (OnAdRewarded != null)
-					OnAdRewarded(this, new Reward() { Type = "reward", Amount = 1 });
+					OnAdRewarded(this, new Reward());
 
 				if (OnAdClosed != null)
 					OnAdClosed(this, EventArgs.Empty);

@@ -23,8 +23,7 @@ namespace BradaLix.Transactions
 
 		/// <summary>
 		/// Hands over what a paid reference names. The menus equip bought machines, worlds and
-		/// features themselves; they also store the bought levels, which are set here too, so that
-		/// a purchase made elsewhere is not lost.
+		/// features themselves, and store the bought upgrade and skill levels.
 		/// </summary>
 		public static void Deliver(string reference)
 		{
@@ -46,39 +45,12 @@ namespace BradaLix.Transactions
 				case "machine_features":
 					MachineFeatures.instance.Own(name);
 					break;
-				case "machine_upgrades":
-				{
-					string group;
-					int level;
-					ParseLevel(name, out group, out level);
-					MachineUpgrades.instance.SetLevelOfGroup(group, level);
-					break;
-				}
-				case "skills":
-				{
-					string group;
-					int level;
-					ParseLevel(name, out group, out level);
-					Skills.instance.SetLevelOfGroup(group, level);
-					break;
-				}
 				case "packs":
 					Packs.Receive(name);
 					break;
 			}
 
 			UserInterface.instance.PurchaseFeedback();
-		}
-
-		//Private:
-		/// <summary>
-		/// "rhinarium_drill_speed_2" gives the group "rhinarium_drill_speed" and level 2.
-		/// </summary>
-		private static void ParseLevel(string name, out string group, out int level)
-		{
-			int underscore = name.LastIndexOf('_');
-			group = name.Substring(0, underscore);
-			level = int.Parse(name.Substring(underscore + 1));
 		}
 	}
 }
