@@ -4,6 +4,7 @@ using BradaLix;
 using BradaLix.Collections;
 using BradaLix.MachineParts;
 using BradaLix.UI;
+using Tweens;
 using UnityEngine;
 using Xunit;
 using Environment = BradaLix.Environment;
@@ -138,6 +139,10 @@ public class MachineTests
 		Boot();
 		DrillDown(29);
 		Assert.Equal(40f, M.hull);
+		// The pain tint turns back to white and ends there.
+		Start.Scene.Frames(300);
+		Assert.Null(M.body.gameObject.GetTween("tint"));
+		Assert.Equal(Color.white, M.body.GetComponent<SpriteRenderer>().color);
 		M.Damage(40f);
 		Assert.True(M.isWasted && UserInterface.instance.dialog.isVisible);
 		long diamonds = Currencies.instance.GetBalance("diamond");

@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using BradaLix;
 using BradaLix.Collections;
 using BradaLix.UI;
@@ -66,6 +68,12 @@ public class WorldTests
 		Engine.Pause(true);
 		Boot(data);
 		for (int i = 0; i < sorts.Length; i++) Assert.Equal(sorts[i], World.GetTile(0, i % 50, i / 50).sort);
+		// A level file that holds another type is made anew.
+		Engine.Pause(true);
+		using (var file = File.Create(Path.Combine(data, "files", "highlands_0")))
+			new BinaryFormatter().Serialize(file, new Hashtable());
+		Boot(data);
+		Assert.NotNull(World.GetTile(0, 25, 1));
 	}
 
 	[Fact]

@@ -322,9 +322,13 @@ namespace BradaLix
 				}
 				catch(InvalidCastException)
 				{
+					FS.Close();
 					Discover();
 				}
-				FS.Close();
+				finally
+				{
+					FS.Close();
+				}
 			}
 			else
 			{

@@ -31,7 +31,10 @@ namespace BradaLix
           using (var actObject = actClass.GetStatic<AndroidJavaObject>("currentActivity"))
           {
             // Use the filesDir() method of the current activity to get the path to your app internal storage (/data/data/<your.package>/files)
-            path = actObject.Call<AndroidJavaObject>("getFilesDir").Call<string>("getCanonicalPath"); 
+            using (var filesDir = actObject.Call<AndroidJavaObject>("getFilesDir"))
+            {
+              path = filesDir.Call<string>("getCanonicalPath");
+            }
           }
         }
 

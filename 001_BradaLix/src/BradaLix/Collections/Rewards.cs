@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using BradaLix.Transactions;
 using Storing.Collections;
 using Storing;
@@ -109,7 +110,7 @@ namespace BradaLix.Collections
         if (updateTimestamp)
         {
           // Local time, not UTC, in a fixed sortable format.
-          string todayTimestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+          string todayTimestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 
           SetLastTimestamp(name, todayTimestamp);
         }

@@ -196,7 +196,7 @@ namespace BradaLix.MachineParts {
         duration,
         easing,
         Tween.CreateStepTint(renderer, renderer.color, to),
-        () => this.AnimateTint(Color.white, duration, easing)
+        to == Color.white ? null : () => this.AnimateTint(Color.white, duration, easing)
       );
     }
   }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Events;
 using Advertisements;
@@ -135,7 +136,7 @@ namespace BradaLix.UI.Menu
                     var timestamp = new DateTime(2018, 1, 1);
                     string lastTimestamp = Collections.Rewards.instance.GetLastTimestamp(slug);
                     if(!string.IsNullOrEmpty(lastTimestamp))
-                        DateTime.TryParse(lastTimestamp, out timestamp);
+                        DateTime.TryParse(lastTimestamp, CultureInfo.InvariantCulture, DateTimeStyles.None, out timestamp);
 
                     // How much seconds will the reset occur? 
                     var seconds = (float) (DateTime.Now - timestamp).TotalSeconds;
@@ -246,7 +247,7 @@ namespace BradaLix.UI.Menu
                     var timestamp = new DateTime(2017, 1, 1);
                     string lastTimestamp = Collections.Rewards.instance.GetLastTimestamp(slug);
                     if(!string.IsNullOrEmpty(lastTimestamp))
-                        DateTime.TryParse(lastTimestamp, out timestamp);
+                        DateTime.TryParse(lastTimestamp, CultureInfo.InvariantCulture, DateTimeStyles.None, out timestamp);
                     
                     // How much seconds will the reset occur? 
                     var seconds = (float) (DateTime.Now - timestamp).TotalSeconds;
@@ -282,13 +283,15 @@ namespace BradaLix.UI.Menu
         private void Refresh()
         {
             var layout = GetPageLayout(MenuSection.pagePanel);
+            // Nothing to update until the panel is built, or after a language change emptied it.
+            if (layout.childCount == 0) return;
 
             // Update rewards
             foreach (var kvp in Collections.Rewards.models)
             {
                 var slug = kvp.Key;
                 
-                // Expects the panel to be built already; each reward row is looked up by its name.
+                // Each reward row is looked up by its name.
                 var element = layout.GetElement("Reward-" + slug).GetComponent<MenuProgress>();
                 UpdateReward(element, true);
             }
