@@ -79,10 +79,10 @@ namespace BradaLix
 
             for(int i=0; i<count; i++)
             {
-                materials[i] = Pelbelor.Material("Tiles/" + nature + "/Particle-" + i);
+                materials[i] = ResourceLoader.Material("Tiles/" + nature + "/Particle-" + i);
             }
 
-            Transform prefab = Pelbelor.Prefab("Tiles/" + nature + "/Particle");
+            Transform prefab = ResourceLoader.Prefab("Tiles/" + nature + "/Particle");
             particleSystems = new ParticleSystem[count];
 
             for(int i=0; i<particleSystems.Length; i++)

@@ -369,7 +369,7 @@ namespace BradaLix
 }
             }
 
-            AudioClip gadgetAudioClip = Pelbelor.AudioClip("Gadgets/" + slug);
+            AudioClip gadgetAudioClip = ResourceLoader.AudioClip("Gadgets/" + slug);
             Brain.instance.gadgetAudioSource.PlayOneShot(gadgetAudioClip);
             Gadgets.instance.Take(slug, 1);
 

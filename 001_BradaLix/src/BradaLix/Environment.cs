@@ -184,13 +184,13 @@ namespace BradaLix
 		{
 			this.slug= slug;
 			model= Environments.models[slug];
-			concreteSprite= Pelbelor.Sprite(model.concreteResource);
-			holesSprites= Pelbelor.Sprites("Tiles/"+ model.nature +"/Holes");
-			drillIdleAudioClip= Pelbelor.AudioClip("Tiles/"+ model.nature +"/Drill-Idle");
-			artifactAudioClip= Pelbelor.AudioClip("Tiles/"+ model.nature +"/Artifact");
+			concreteSprite= ResourceLoader.Sprite(model.concreteResource);
+			holesSprites= ResourceLoader.Sprites("Tiles/"+ model.nature +"/Holes");
+			drillIdleAudioClip= ResourceLoader.AudioClip("Tiles/"+ model.nature +"/Drill-Idle");
+			artifactAudioClip= ResourceLoader.AudioClip("Tiles/"+ model.nature +"/Artifact");
 
 			themeAudioSource= gameObject.AddComponent<AudioSource>();
-			themeAudioSource.clip= Pelbelor.AudioClip(model.musicResource);
+			themeAudioSource.clip= ResourceLoader.AudioClip(model.musicResource);
 			themeAudioSource.loop= true;
 			themeAudioSource.volume= 0f;
 			if(!UserInterface.instance.menu.isOpened) FadeInThemeAudio(themeFadeDuration, themeVolume);
@@ -211,11 +211,11 @@ namespace BradaLix
 			child.transform.SetParent(transform, false);
 			child.transform.localPosition= new Vector3(data.position.x, data.position.y, 1f);
 			SpriteRenderer renderer= child.AddComponent<SpriteRenderer>();
-			renderer.sprite= Pelbelor.Sprite(data.resource);
+			renderer.sprite= ResourceLoader.Sprite(data.resource);
 			if(data.graphic == Environments.Building.Graphic.Animation)
 			{
 				Animator animator= child.AddComponent<Animator>();
-				animator.runtimeAnimatorController= Pelbelor.Controller(data.resource);
+				animator.runtimeAnimatorController= ResourceLoader.Controller(data.resource);
 			}
 			buildings.Add(name, child.transform);
 		}

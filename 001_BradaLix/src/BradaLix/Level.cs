@@ -273,7 +273,7 @@ namespace BradaLix
 				childTile.x= x;
 				childTile.y= y;
 				Animator animator= childTile.gameObject.AddComponent<Animator>();
-				animator.runtimeAnimatorController= Pelbelor.Controller("Tiles/"+ environment.model.nature);
+				animator.runtimeAnimatorController= ResourceLoader.Controller("Tiles/"+ environment.model.nature);
 				animator.Play("Explode", -1, animationOffset);
 			}
 		}

@@ -412,12 +412,12 @@ namespace BradaLix
             Machines.instance.Get(slug, out cargoValue, out fuelValue, out hullValue, out wastedValue);
             cargo.Import(cargoValue);
 
-            engineStartAudioClip = Pelbelor.AudioClip("Machines/" + slug + "-Engine-Start");
-            engineIdleAudioClip = Pelbelor.AudioClip("Machines/" + slug + "-Engine-Idle");
-            engineTrackingAudioClip = Pelbelor.AudioClip("Machines/" + slug + "-Engine-Tracking");
-            flyAudioClip = Pelbelor.AudioClip("Machines/" + slug + "-Fly");
-            flyStopAudioClip = Pelbelor.AudioClip("Machines/" + slug + "-Fly-Stop");
-            drillAudioClip = Pelbelor.AudioClip("Machines/" + slug + "-Drill");
+            engineStartAudioClip = ResourceLoader.AudioClip("Machines/" + slug + "-Engine-Start");
+            engineIdleAudioClip = ResourceLoader.AudioClip("Machines/" + slug + "-Engine-Idle");
+            engineTrackingAudioClip = ResourceLoader.AudioClip("Machines/" + slug + "-Engine-Tracking");
+            flyAudioClip = ResourceLoader.AudioClip("Machines/" + slug + "-Fly");
+            flyStopAudioClip = ResourceLoader.AudioClip("Machines/" + slug + "-Fly-Stop");
+            drillAudioClip = ResourceLoader.AudioClip("Machines/" + slug + "-Drill");
 
             PlaceMuffler();
             drill.Prepare();

@@ -98,7 +98,7 @@ namespace BradaLix
 					if(Tiles.IsAnimation(nature, sort))
 					{
 						Animator animator= gameObject.AddComponent<Animator>();
-						animator.runtimeAnimatorController= Pelbelor.Controller("Tiles/"+ nature);
+						animator.runtimeAnimatorController= ResourceLoader.Controller("Tiles/"+ nature);
 						animator.Play("Animation-"+ sort, -1, UnityEngine.Random.Range(0f, 1f));
 					}
 

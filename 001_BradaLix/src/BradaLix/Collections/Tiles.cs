@@ -112,7 +112,7 @@ namespace BradaLix.Collections
 		/// </summary>
 		static public Sprite GetSprite(String nature, int sort)
 		{
-			return Pelbelor.Sprite("Tiles/" + nature + "/" + sort);
+			return ResourceLoader.Sprite("Tiles/" + nature + "/" + sort);
 		}
 
 		/// <summary>

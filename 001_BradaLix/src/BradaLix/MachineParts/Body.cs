@@ -67,7 +67,7 @@ namespace BradaLix.MachineParts {
     public void Prepare() {
       // Needs machine.slug set first; the same slug prefixes the clip names IsClipPlaying
       // compares.
-      this.animator.runtimeAnimatorController = Pelbelor.Controller("Machines/" + this.machine.slug);
+      this.animator.runtimeAnimatorController = ResourceLoader.Controller("Machines/" + this.machine.slug);
     }
 
     public void Rotate() {

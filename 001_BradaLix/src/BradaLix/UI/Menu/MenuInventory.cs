@@ -56,7 +56,7 @@ namespace BradaLix.UI.Menu
                         // Gadgets with no balance get no row.
                         if (balance < 1) continue;
                         
-                        var icon = Pelbelor.Sprite("Gadgets/" + slug);
+                        var icon = ResourceLoader.Sprite("Gadgets/" + slug);
                         var title = Collections.Gadgets.GetTitle(slug);
                         var description = Collections.Gadgets.GetDescription(slug);
                         

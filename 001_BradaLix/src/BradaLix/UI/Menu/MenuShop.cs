@@ -85,7 +85,7 @@ namespace BradaLix.UI.Menu {
 					foreach (var elementEntry in Machines.models) {
 						var element = elementEntry.Key;
 						var model = elementEntry.Value;
-						var preview = Pelbelor.Texture("Machines/" + element + "-Preview");
+						var preview = ResourceLoader.Texture("Machines/" + element + "-Preview");
 						string title = Machines.GetTitle(element);
 						float power = GetMachinePower(element);
 						float drilling = GetMachineDrilling(element);
@@ -129,7 +129,7 @@ namespace BradaLix.UI.Menu {
 						var gadget = gadgetEntry.Key;
 						var model = gadgetEntry.Value;
 						int balance = Collections.Gadgets.instance.GetBalance(gadget);
-						var icon = Pelbelor.Sprite("Gadgets/" + gadget);
+						var icon = ResourceLoader.Sprite("Gadgets/" + gadget);
 						string title = Gadgets.GetTitle(gadget);
 						string description = Gadgets.GetDescription(gadget);
 

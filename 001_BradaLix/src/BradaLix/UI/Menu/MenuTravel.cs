@@ -35,7 +35,7 @@ namespace BradaLix.UI.Menu {
 							string description = Environments.GetDescription(environment);
 							bool owned = Environments.instance.IsOwned(environment);
 							bool selected = environment == equipped;
-							var preview = Pelbelor.Texture("Environments/" + environment + "-Preview");
+							var preview = ResourceLoader.Texture("Environments/" + environment + "-Preview");
 
 							// The card is named after the environment slug, used later by
 							// GetElement.

@@ -6,7 +6,7 @@ namespace BradaLix
 	/// Each path is relative to a Resources subfolder. A missing asset or a wrong type gives null.
 	/// Texture reads from Sprites, not a folder of its own.
 	/// </summary>
-	public static class Pelbelor
+	public static class ResourceLoader
 	{
 		//Methods:
 		public static AudioClip AudioClip(string path)
@@ -19,11 +19,11 @@ namespace BradaLix
 		}
 		public static Material Material(string path)
 		{
-			return Resources.Load<Material>($"Materials/{path}") as Material;
+			return Resources.Load<Material>($"Materials/{path}");
 		}
 		public static Transform Prefab(string path)
 		{
-			return Resources.Load<Transform>($"Prefabs/{path}") as Transform;
+			return Resources.Load<Transform>($"Prefabs/{path}");
 		}
 		public static Sprite Sprite(string path)
 		{
