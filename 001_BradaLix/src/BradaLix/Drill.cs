@@ -182,55 +182,55 @@ namespace BradaLix
             // rows per level.
             int tileY = (tile.level.index * 100) + tile.y;
 
-            int oyToken1 = 0;
-            int oyToken2 = 0;
-            int oxToken1 = 0;
-            int oxToken2 = 0;
+            int dx1 = 0;
+            int dy1 = 0;
+            int dx2 = 0;
+            int dy2 = 0;
 
-            // The angle turns the hole sprites toward the drilling direction. The tokens pick the
-            // two diagonal neighbours of the target on the machine's side. oyToken1 and oxToken1
-            // offset x, and the *Token2 values offset y.
+            // The angle turns the hole sprites toward the drilling direction. The offsets pick the
+            // two diagonal neighbours of the target on the machine's side: dx1, dy1 offset the
+            // target to the first and dx2, dy2 to the second.
             if(X == tile.x)
             {
                 if(Y > tileY)
                 {
                     angles = 180f;
-                    oyToken1 = -1;
-                    oyToken2 = 1;
-                    oxToken1 = 1;
-                    oxToken2 = 1;
+                    dx1 = -1;
+                    dy1 = 1;
+                    dx2 = 1;
+                    dy2 = 1;
                 }
                 else
                 {
                     angles = 0f;
-                    oyToken1 = 1;
-                    oyToken2 = -1;
-                    oxToken1 = -1;
-                    oxToken2 = -1;
+                    dx1 = 1;
+                    dy1 = -1;
+                    dx2 = -1;
+                    dy2 = -1;
                 }
             }
             else if(X > tile.x)
             {
                 angles = 270f;
-                oyToken1 = 1;
-                oyToken2 = 1;
-                oxToken1 = 1;
-                oxToken2 = -1;
+                dx1 = 1;
+                dy1 = 1;
+                dx2 = 1;
+                dy2 = -1;
             }
             else
             {
                 angles = 90f;
-                oyToken1 = -1;
-                oyToken2 = -1;
-                oxToken1 = -1;
-                oxToken2 = 1;
+                dx1 = -1;
+                dy1 = -1;
+                dx2 = -1;
+                dy2 = 1;
             }
 
-            int x1 = tile.x + oyToken1;
-            int x2 = tile.x + oxToken1;
+            int x1 = tile.x + dx1;
+            int x2 = tile.x + dx2;
 
-            Tile tile1 = Environment.equipped.GetTile(tile.level.index, x1, tile.y + oyToken2);
-            Tile tile2 = Environment.equipped.GetTile(tile.level.index, x2, tile.y + oxToken2);
+            Tile tile1 = Environment.equipped.GetTile(tile.level.index, x1, tile.y + dy1);
+            Tile tile2 = Environment.equipped.GetTile(tile.level.index, x2, tile.y + dy2);
 
             // A side counts as closed when its tile exists and is not a tunnel, or when no tile
             // exists and x is outside 0..iterations-1. A missing tile inside the grid counts as
@@ -585,10 +585,10 @@ namespace BradaLix
             {
                 BradaLix.UI.Menu.MenuSection menuSection = BradaLix.UI.UserInterface.instance.menu.Open("settings", "wiki").GetComponent<BradaLix.UI.Menu.MenuSection>();
                 RectTransform wiki = menuSection.GetPageContent("wiki");
-                BradaLix.UI.Menu.Slider dict = wiki.Find("Dictionary").GetComponent<BradaLix.UI.Menu.Slider>();
-                BradaLix.UI.Menu.Slider pape = wiki.Find("Papers").GetComponent<BradaLix.UI.Menu.Slider>();
-                dict.ForceSlideTo(section);
-                pape.ForceSlideTo(sort + "");
+                BradaLix.UI.Menu.Slider dictionary = wiki.Find("Dictionary").GetComponent<BradaLix.UI.Menu.Slider>();
+                BradaLix.UI.Menu.Slider papers = wiki.Find("Papers").GetComponent<BradaLix.UI.Menu.Slider>();
+                dictionary.ForceSlideTo(section);
+                papers.ForceSlideTo(sort + "");
             });
 
             Human.AddDiscovery(item);

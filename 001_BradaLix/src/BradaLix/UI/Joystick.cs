@@ -69,8 +69,8 @@ namespace BradaLix.UI {
 
 		public void OnHandleUp () {
 			if (isNearBuilding) {
-				Vector3 corner = Window.mousePosition;
-				float deltaX = corner.x - grabPointerPosition.x, deltaY = corner.y - grabPointerPosition.y;
+				Vector3 releasePosition = Window.mousePosition;
+				float deltaX = releasePosition.x - grabPointerPosition.x, deltaY = releasePosition.y - grabPointerPosition.y;
 				float sqrMagnitude = deltaX * deltaX + deltaY * deltaY;
 
 				// A release within 5 units of the grab point (25 squared) is a tap, which enters

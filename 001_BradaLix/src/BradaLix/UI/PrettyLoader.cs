@@ -98,8 +98,8 @@ namespace BradaLix.UI {
 
 			// With milestones at zero this divides by zero; the timeout or icon taps still close
 			// the loader.
-			float progressAax = (float) completed / milestones;
-			float progressSmooth = Mathf.SmoothDamp(progress.fill, progressAax,
+			float progressTarget = completed / milestones;
+			float progressSmooth = Mathf.SmoothDamp(progress.fill, progressTarget,
 				ref progressVelocity, 0.1f);
 			// Closes just before full, since smoothing only approaches the target.
 			if (progressSmooth > 0.99) {

@@ -157,14 +157,14 @@ namespace BradaLix.UI
     {
 			// Set UI actions
       var container = transform.Find("Steering");
-      var setted = container.Find(name);
+      var chosen = container.Find(name);
       // All steering children are disabled before the chosen one is enabled. If no child has that
-      // name, setted is null.
+      // name, chosen is null.
       container.ToggleChildren(false);
-      setted.gameObject.SetActive(true);
+      chosen.gameObject.SetActive(true);
 
       // Set current steering
-			steering = setted.GetComponent<Steering>();
+			steering = chosen.GetComponent<Steering>();
     }
 
     /// <summary>

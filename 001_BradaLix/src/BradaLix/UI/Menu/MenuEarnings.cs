@@ -185,8 +185,8 @@ namespace BradaLix.UI.Menu
                     // background to open the page.
                     pauseForReward = slug;
                     
-                    var UnityPlayer = new AndroidJavaClass("android.net.Uri");
-                    var page = UnityPlayer.CallStatic<AndroidJavaObject>("parse", facebookPage);
+                    var uriClass = new AndroidJavaClass("android.net.Uri");
+                    var page = uriClass.CallStatic<AndroidJavaObject>("parse", facebookPage);
                     
                     var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
                     var unityActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
@@ -199,11 +199,11 @@ namespace BradaLix.UI.Menu
                         var application = packages.Call<AndroidJavaObject>("getApplicationInfo", "com.facebook.katana", 0);
                         // Uses the app link only when the Facebook app is installed and enabled.
                         if(application.Get<bool>("enabled"))
-                            page = UnityPlayer.CallStatic<AndroidJavaObject>("parse", "fb://facewebmodal/f?href=https://www.facebook.com/examplegamepage/");
+                            page = uriClass.CallStatic<AndroidJavaObject>("parse", "fb://facewebmodal/f?href=https://www.facebook.com/examplegamepage/");
                         application.Dispose();
                     }
                     catch(AndroidJavaException) {}
-                    UnityPlayer.Dispose();
+                    uriClass.Dispose();
 
                     packages.Dispose();
     
@@ -269,13 +269,13 @@ namespace BradaLix.UI.Menu
                     break;
                     
                 case Collections.Rewards.Model.Type.FacebookPage:
-                    var flag = Collections.Rewards.instance.WasGiven(slug);
-                    element.SetProgressValue(flag, animate);
+                    var pageRewardGiven = Collections.Rewards.instance.WasGiven(slug);
+                    element.SetProgressValue(pageRewardGiven, animate);
                     break;
                     
                 case Collections.Rewards.Model.Type.FacebookLogin:
-                    var flag2 = Collections.Rewards.instance.WasGiven(slug);
-                    element.SetProgressValue(flag2, animate);
+                    var loginRewardGiven = Collections.Rewards.instance.WasGiven(slug);
+                    element.SetProgressValue(loginRewardGiven, animate);
                     break;
             }
         }

@@ -85,13 +85,13 @@ namespace BradaLix.UI.Menu
                     var minerals = Machine.equipped.cargo.Export(true);
                     foreach (var s in minerals)
                     {
-                        var name = string.Empty;
-                        var level = 0;
-                        Cargo.Parse(s, out name, out level);
+                        var nature = string.Empty;
+                        var sort = 0;
+                        Cargo.Parse(s, out nature, out sort);
                         
                         var length = Machine.equipped.cargo.GetLength(s);
-                        var mineralTitle = Collections.Tiles.GetMineralTitle(name, level);
-                        var mineralIcon = Collections.Tiles.GetSprite(name, level);
+                        var mineralTitle = Collections.Tiles.GetMineralTitle(nature, sort);
+                        var mineralIcon = Collections.Tiles.GetSprite(nature, sort);
                         
                         // The row is named by the cargo key, which OnCargoItemClick passes back to
                         // the cargo.
@@ -214,10 +214,10 @@ namespace BradaLix.UI.Menu
         {
             if (balance > 0)
             {
-                var theGoal = Human.gadgetsCapacity;
+                var capacity = Human.gadgetsCapacity;
                 var value = string.Format(Localization.Get("gadget_balance"), balance);
                 element.SetLabel(value);
-                element.SetProgressValue(balance, theGoal, animate);
+                element.SetProgressValue(balance, capacity, animate);
             }
             else
             {

@@ -24,20 +24,20 @@ namespace BradaLix.UI.Menu
 
         public void SetTitle(string value)
         {
-            var titleButton = transform.Find("Title").GetComponent<Text>();
-            titleButton.text = value;
+            var titleText = transform.Find("Title").GetComponent<Text>();
+            titleText.text = value;
         }
         
         public string GetTitle()
         {
-            var titleButton = transform.Find("Title").GetComponent<Text>();
-            return titleButton.text;
+            var titleText = transform.Find("Title").GetComponent<Text>();
+            return titleText.text;
         }
 
         public void SetIcon(Sprite icon)
         {      
-            var imageButton = transform.Find("Icon").GetComponent<Image>();
-            imageButton.sprite = icon;
+            var iconImage = transform.Find("Icon").GetComponent<Image>();
+            iconImage.sprite = icon;
         }
 
         public void SetButtonLabel(string value)

@@ -55,11 +55,11 @@ namespace BradaLix.UI.Menu
 					string movingHint = Localization.Get("steering_" + cardName + "_moving");
 					string drillingHint = Localization.Get("steering_" + cardName + "_drilling");
 					string buildingHint = Localization.Get("steering_" + cardName + "_building");
-					MenuSteeringCard menu = card.GetComponent<MenuSteeringCard>();
-					menu.SetTitle(title);
-					menu.SetHints(movingHint, drillingHint, buildingHint);
+					MenuSteeringCard steeringCard = card.GetComponent<MenuSteeringCard>();
+					steeringCard.SetTitle(title);
+					steeringCard.SetHints(movingHint, drillingHint, buildingHint);
 					// Only the card whose name equals the current steering key shows as selected.
-					menu.SetButton(cardName == steering);
+					steeringCard.SetButton(cardName == steering);
 				}
 			}
 
@@ -146,12 +146,12 @@ namespace BradaLix.UI.Menu
 					string drillingHint = Localization.Get("steering_" + key + "_drilling");
 					string buildingHint = Localization.Get("steering_" + key + "_building");
 					bool buttonOn = key == steering;
-					MenuSteeringCard menu = pageSteeringsContent.Find(key).GetComponent<MenuSteeringCard>();
-					menu.SetTitle(title);
-					menu.SetHints(movingHint, drillingHint, buildingHint);
-					menu.SetButton(buttonOn);
-					menu.AddButtonListener(OnSteeringSelect);
-					slider.Insert(menu.rectTransform, -1, false);
+					MenuSteeringCard card = pageSteeringsContent.Find(key).GetComponent<MenuSteeringCard>();
+					card.SetTitle(title);
+					card.SetHints(movingHint, drillingHint, buildingHint);
+					card.SetButton(buttonOn);
+					card.AddButtonListener(OnSteeringSelect);
+					slider.Insert(card.rectTransform, -1, false);
 				}
 				layout.Calculate();
 				// Opens the slider on the card of the steering currently in use.
@@ -327,27 +327,27 @@ namespace BradaLix.UI.Menu
 			Slider pageWikiLists = GetPageContent(MenuSettings.pageWiki).Find("Papers").GetComponent<Slider>();
 			pageWikiLists.EmptyContent();
 
-			string model = Environment.equipped.model.nature;
-			int[] itemNames = null;
+			string nature = Environment.equipped.model.nature;
+			int[] sorts = null;
 			// The section index follows the order of the settings_wiki_0..2 titles: 0 is minerals,
 			// 1 is artifacts, 2 is dangers.
 			switch (section)
 			{
 			case 0:
-				itemNames = new int[Tiles.models[model].minerals.Keys.Count];
-				Tiles.models[model].minerals.Keys.CopyTo(itemNames, 0);
+				sorts = new int[Tiles.models[nature].minerals.Keys.Count];
+				Tiles.models[nature].minerals.Keys.CopyTo(sorts, 0);
 				break;
 			case 1:
-				itemNames = new int[Tiles.models[model].artifacts.Keys.Count];
-				Tiles.models[model].artifacts.Keys.CopyTo(itemNames, 0);
+				sorts = new int[Tiles.models[nature].artifacts.Keys.Count];
+				Tiles.models[nature].artifacts.Keys.CopyTo(sorts, 0);
 				break;
 			case 2:
-				itemNames = new int[Tiles.models[model].dangers.Keys.Count];
-				Tiles.models[model].dangers.Keys.CopyTo(itemNames, 0);
+				sorts = new int[Tiles.models[nature].dangers.Keys.Count];
+				Tiles.models[nature].dangers.Keys.CopyTo(sorts, 0);
 				break;
 			}
 
-			foreach (int itemIndex in itemNames)
+			foreach (int sort in sorts)
 			{
 				string resKey = string.Empty;
 				switch (section)
@@ -362,14 +362,14 @@ namespace BradaLix.UI.Menu
 					resKey = "danger";
 					break;
 				}
-				// Keys combine the kind, the nature model and the item index, for example
-				// "mineral_<model>_3_title".
-				string title = Localization.Get(resKey + "_" + model + "_" + itemIndex + "_title");
-				string description = Localization.Get(resKey + "_" + model + "_" + itemIndex + "_description");
-				Sprite icon = Tiles.GetSprite(model, itemIndex);
+				// Keys combine the kind, the nature and the sort, for example
+				// "mineral_earth_16_title".
+				string title = Localization.Get(resKey + "_" + nature + "_" + sort + "_title");
+				string description = Localization.Get(resKey + "_" + nature + "_" + sort + "_description");
+				Sprite icon = Tiles.GetSprite(nature, sort);
 
-				// Each card is named by its item index.
-				MenuWikiCard card = Utils.Instantiate<RectTransform>(wikiCardPrefab, itemIndex + string.Empty, this.transform).GetComponent<MenuWikiCard>();
+				// Each card is named by its sort.
+				MenuWikiCard card = Utils.Instantiate<RectTransform>(wikiCardPrefab, sort + string.Empty, this.transform).GetComponent<MenuWikiCard>();
 				card.SetIcon(icon);
 				card.SetText(title, description);
 				pageWikiLists.Insert(card.rectTransform, -1, false);

@@ -82,20 +82,20 @@ namespace BradaLix.UI.Menu {
 					if (machines.childCount > 0)
 						break;
 
-					foreach (var elementEntry in Machines.models) {
-						var element = elementEntry.Key;
-						var model = elementEntry.Value;
-						var preview = ResourceLoader.Texture("Machines/" + element + "-Preview");
-						string title = Machines.GetTitle(element);
-						float power = GetMachinePower(element);
-						float drilling = GetMachineDrilling(element);
-						float utility = GetMachineUtility(element);
-						var owned = Machines.instance.IsOwned(element);
-						var equipped = Machines.instance.IsEquipped(element);
+					foreach (var machineEntry in Machines.models) {
+						var slug = machineEntry.Key;
+						var model = machineEntry.Value;
+						var preview = ResourceLoader.Texture("Machines/" + slug + "-Preview");
+						string title = Machines.GetTitle(slug);
+						float power = GetMachinePower(slug);
+						float drilling = GetMachineDrilling(slug);
+						float utility = GetMachineUtility(slug);
+						var owned = Machines.instance.IsOwned(slug);
+						var equipped = Machines.instance.IsEquipped(slug);
 
 						// The card is named after the machine slug; click handlers and the slider
 						// look it up by that name.
-						var machineCard = Utils.Instantiate<Transform>(machineCardPrefab, element, transform)
+						var machineCard = Utils.Instantiate<Transform>(machineCardPrefab, slug, transform)
 							.GetComponent<MenuMachineCard>();
 						machineCard.SetPreview(preview);
 						machineCard.SetTitle(title);
@@ -175,8 +175,8 @@ namespace BradaLix.UI.Menu {
 
 			// The parts page has no fixed title key; it uses the current section, e.g.
 			// "shop_engine".
-			string title2 = page == pageMachineParts ? machineParts : page;
-			UserInterface.instance.menu.SetToolbar(Localization.Get("shop_" + title2), true);
+			string titleKey = page == pageMachineParts ? machineParts : page;
+			UserInterface.instance.menu.SetToolbar(Localization.Get("shop_" + titleKey), true);
 		}
 
 		// Menu
@@ -390,16 +390,16 @@ namespace BradaLix.UI.Menu {
 					break;
 				case "drill_speed":
 					slider = GetPageLayout(pagePanel).GetElement("Machines").GetComponent<Slider>();
-					var card2 = slider.GetElement(machine).GetComponent<MenuMachineCard>();
+					card = slider.GetElement(machine).GetComponent<MenuMachineCard>();
 					float drilling = GetMachineDrilling(machine);
-					card2.SetDrillingDetail(drilling);
+					card.SetDrillingDetail(drilling);
 					break;
 				case "fuel_capacity":
 				case "cargo_capacity":
 					slider = GetPageLayout(pagePanel).GetElement("Machines").GetComponent<Slider>();
-					var card3 = slider.GetElement(machine).GetComponent<MenuMachineCard>();
-					float utility2 = GetMachineUtility(machine);
-					card3.SetUtilityDetail(utility2);
+					card = slider.GetElement(machine).GetComponent<MenuMachineCard>();
+					float utility = GetMachineUtility(machine);
+					card.SetUtilityDetail(utility);
 					break;
 			}
 

@@ -12,8 +12,8 @@ namespace BradaLix.UI.Menu
     {
         public void SetTitle(string value)
         {
-            var titleButton = transform.Find("Title").GetComponent<Text>();
-            titleButton.text = value;
+            var titleText = transform.Find("Title").GetComponent<Text>();
+            titleText.text = value;
         }
         
         public void SetHints(string moving, string drilling, string building)

@@ -23,10 +23,10 @@ namespace BradaLix.UI.Menu {
 			switch (page) {
 				case pagePanel:
 					string equipped = Environments.instance.GetEquipped(".");
-					var missions = layout as Slider;
+					var environments = layout as Slider;
 					// Cards already exist, so only slide to the equipped world without animation.
-					if (missions.childCount > 0) {
-						missions.SlideTo(equipped, 0f);
+					if (environments.childCount > 0) {
+						environments.SlideTo(equipped, 0f);
 					} else {
 						foreach (var environmentEntry in Environments.models) {
 							var environment = environmentEntry.Key;
@@ -39,17 +39,17 @@ namespace BradaLix.UI.Menu {
 
 							// The card is named after the environment slug, used later by
 							// GetElement.
-							var missionCard = Utils.Instantiate<RectTransform>(environmentCardPrefab,
+							var environmentCard = Utils.Instantiate<RectTransform>(environmentCardPrefab,
 								environment, transform).GetComponent<MenuEnvironmentCard>();
-							missionCard.SetPreview(preview);
-							missionCard.SetText(title, description);
-							missionCard.SetAction(model.payment, owned, selected);
-							missionCard.AddButtonListener(OnEnvironmentClick, false);
-							missions.Insert(missionCard.rectTransform);
+							environmentCard.SetPreview(preview);
+							environmentCard.SetText(title, description);
+							environmentCard.SetAction(model.payment, owned, selected);
+							environmentCard.AddButtonListener(OnEnvironmentClick, false);
+							environments.Insert(environmentCard.rectTransform);
 						}
 
-						missions.Calculate();
-						missions.ForceSlideTo(equipped);
+						environments.Calculate();
+						environments.ForceSlideTo(equipped);
 					}
 					break;
 			}
@@ -72,9 +72,9 @@ namespace BradaLix.UI.Menu {
 					}
 				}
 				Environments.instance.Equip(environment);
-				var missions = GetPageLayout(pagePanel) as Slider;
+				var environments = GetPageLayout(pagePanel) as Slider;
 				// The previous world's card is reset before marking the new one.
-				missions.GetElement(previous).GetComponent<MenuEnvironmentCard>().SetButton(true, false);
+				environments.GetElement(previous).GetComponent<MenuEnvironmentCard>().SetButton(true, false);
 				element.SetButton(true, true);
 
 				// Loads the chosen world after equipping it.
