@@ -583,8 +583,8 @@ namespace BradaLix
         {
             BradaLix.UI.Toast.Create(name, string.Format(Localization.Get("drill_discovered"), title), 4f, Localization.Get("drill_learn_more"), () =>
             {
-                BradaLix.UI.Menu.MenuSection menuSection = BradaLix.UI.UserInterface.instance.menu.Open("settings", "wiki").GetComponent<BradaLix.UI.Menu.MenuSection>();
-                RectTransform wiki = menuSection.GetPageContent("wiki");
+                BradaLix.UI.Menu.MenuSection menuSection = BradaLix.UI.UserInterface.instance.menu.Open("settings", BradaLix.UI.Menu.MenuSettings.pageWiki).GetComponent<BradaLix.UI.Menu.MenuSection>();
+                RectTransform wiki = menuSection.GetPageContent(BradaLix.UI.Menu.MenuSettings.pageWiki);
                 BradaLix.UI.Menu.Slider dictionary = wiki.Find("Dictionary").GetComponent<BradaLix.UI.Menu.Slider>();
                 BradaLix.UI.Menu.Slider papers = wiki.Find("Papers").GetComponent<BradaLix.UI.Menu.Slider>();
                 dictionary.ForceSlideTo(section);

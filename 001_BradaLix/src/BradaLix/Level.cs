@@ -466,7 +466,7 @@ namespace BradaLix
 						sort= overheads[UnityEngine.Random.Range(0, overheads.Length)];
 						foreach(int concrete in concretes)
 						{
-							if(X == concrete + 25)
+							if(X == concrete + environment.iterations/2)
 							{
 								sort= -3;
 								break;
@@ -545,7 +545,7 @@ namespace BradaLix
 
 			if(environment.slug == "highlands" && index == 0)
 			{
-				for(int X= 0; X < 50; X ++)
+				for(int X= 0; X < environment.iterations; X ++)
 				{
 					int sort= 0;
 					int rotate= 0;

@@ -199,7 +199,7 @@ namespace BradaLix.UI
                 float w = 18;
 
                 ResizeDetail("Power", w);
-                ResizeDetail("Drilling", w); ;
+                ResizeDetail("Drilling", w);
                 ResizeDetail("Utility", w);
             }
 

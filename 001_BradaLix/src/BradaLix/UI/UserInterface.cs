@@ -182,7 +182,7 @@ namespace BradaLix.UI
       else if (parent.Find(name) != null) return null;
 
       // Position the toast and stack it on the toasts column
-      const float offset = 52f;
+      const float offset = Toast.blockHeight;
       // Each toast sits one 52-unit slot below the previous one: with 3 existing children the new
       // toast goes to 156.
       float position = children * offset;

@@ -160,7 +160,7 @@ namespace BradaLix.UI.Menu
                         }
                     }
                     
-                    Advertisement.LoadRewarded("1_diamond", true, success =>
+                    Advertisement.LoadRewarded(Brain.adFreeDiamond, true, success =>
                     {
                         // Calculate remaining time to reset
                         if (success)
@@ -199,7 +199,7 @@ namespace BradaLix.UI.Menu
                         var application = packages.Call<AndroidJavaObject>("getApplicationInfo", "com.facebook.katana", 0);
                         // Uses the app link only when the Facebook app is installed and enabled.
                         if(application.Get<bool>("enabled"))
-                            page = uriClass.CallStatic<AndroidJavaObject>("parse", "fb://facewebmodal/f?href=https://www.facebook.com/examplegamepage/");
+                            page = uriClass.CallStatic<AndroidJavaObject>("parse", "fb://facewebmodal/f?href=" + facebookPage);
                         application.Dispose();
                     }
                     catch(AndroidJavaException) {}
@@ -262,7 +262,7 @@ namespace BradaLix.UI.Menu
                         var timesGiven = Collections.Rewards.instance.GetTimesGiven(slug);
                         var length = (int) parameters["length"];
                         // For example 2 given out of a length of 5 gives a fill of 0.4.
-                        fill = (float) timesGiven / (float) length;
+                        fill = (float) timesGiven / length;
                     }
                     
                     element.SetProgressValue(fill, animate);
