@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using Environment = BradaLix.Environment;
 
-// The machine (issue 7): driving, flying, drilling into the cargo, the buildings' services, damage,
+// The machine: driving, flying, drilling into the cargo, the buildings' services, damage,
 // gadgets, its state kept over a restart and the tutorial that follows them; played with the
 // keyboard steering.
 public class MachineTests

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Start.Scene;
 
-// The menus (issue 8): each section from its button, its lists, the wiki slider, a refused purchase.
+// The menus: each section from its button, its lists, the wiki slider, a refused purchase.
 public class MenuTests
 {
 	const string Sections = "Menu/Sections/";

@@ -13,7 +13,7 @@ using UnityEngine;
 using Xunit;
 using static Start.Scene;
 
-// Facebook and ads (issue 9): the earnings rewards, the login, the score upload, Advertisement's calls.
+// Facebook and ads: the earnings rewards, the login, the score upload, Advertisement's calls.
 public class SocialTests
 {
 	const string Rewards = "Menu/Sections/earnings/panel/Layout/Content/Reward-";

@@ -10,7 +10,7 @@ using Xunit;
 using Scene = Start.Scene;
 using Environment = BradaLix.Environment;
 
-// The start (issue 11): the game boots from a data folder, each steering chosen in the settings
+// The start: the game boots from a data folder, each steering chosen in the settings
 // plays it, and the console's second run comes back to where the first left.
 public class StartTests
 {

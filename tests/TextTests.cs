@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 using Scene = Start.Scene;
 
-// The texts (issue 10): the four locale files hold every key the code builds; the game starts in
+// The texts: the four locale files hold every key the code builds; the game starts in
 // the stored or the system's language, and a language picked in the settings reaches the screens
 // and is kept.
 public class TextTests

@@ -8,7 +8,7 @@ using Storing.Collections;
 using Xunit;
 using Environment = BradaLix.Environment;
 
-// Paying and earning (issue 4); the tile and skill catalogues (issue 5).
+// Paying and earning; the tile and skill catalogues.
 public class TradeTests
 {
 	static Currencies Purse => Currencies.instance;

@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 using Environment = BradaLix.Environment;
 
-// The world (issue 6): levels generated, saved and reloaded; tunnels, explosions, travel, buildings.
+// The world: levels generated, saved and reloaded; tunnels, explosions, travel, buildings.
 public class WorldTests
 {
 	static string Boot(string data = null)

@@ -16,10 +16,8 @@ namespace BradaLix.UI.Menu
     /// </summary>
     public sealed class MenuEarnings : MenuSection
     {
-        // ref.facebook.page
         private const string facebookPage = "https://www.facebook.com/examplegamepage/";
         
-        // ref.ui.earnings.packbuttonprefab
         [SerializeField] private Transform currencyPackButtonPrefab;
         
         /// <summary>

@@ -13,10 +13,8 @@ namespace BradaLix.UI.Menu
     {
         public const string pageCargo = "cargo";
         
-        // ref.ui.inventory.buttonprefab
         [SerializeField] private RectTransform mineralButtonPrefab;
 
-        // ref.ui.inventory.progress
         [SerializeField] private Progress cargoCapacityProgress;
 
         public override void OnLanguageChange(string value)
@@ -139,7 +137,6 @@ namespace BradaLix.UI.Menu
 
         private void OnCargoItemClick(MenuMineralButton element)
         {
-            // ref.ui.inventory.ondrop
             var mineralName = element.name;
             var mineralLength = Machine.equipped.cargo.GetLength(mineralName);
             
@@ -156,7 +153,6 @@ namespace BradaLix.UI.Menu
 
         private void OnGadgetClick(MenuProgress element)
         {
-            // ref.ui.inventory.ongadgetuse
             var slug = element.name;
             var balance = Collections.Gadgets.instance.GetBalance(slug);
             
