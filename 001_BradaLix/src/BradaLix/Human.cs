@@ -69,8 +69,7 @@ namespace BradaLix
         {
             get
             {
-                string s = KeyValues.Get("steering");
-                return UI.Steering.Sanitize(s);
+                return UI.Steering.Sanitize(KeyValues.Get("steering"));
             }
             set
             {

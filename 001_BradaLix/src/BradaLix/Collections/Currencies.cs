@@ -36,8 +36,7 @@ namespace BradaLix.Collections
 			var list = new List<StoreDictionary>();
 			foreach (var pair in initialBalances)
 			{
-				var valuable = Bake(pair.Key, pair.Value);
-				list.Add(valuable);
+				list.Add(Bake(pair.Key, pair.Value));
 			}
 			Add(list.ToArray());
 		}

@@ -818,15 +818,11 @@ namespace BradaLix.Collections
 				var slug = environment.Key;
 
 				// The third argument is true only for highlands.
-				var dict = Bake(slug, ".", slug == highlands);
-
-				builder.Add(dict);
+				builder.Add(Bake(slug, ".", slug == highlands));
 			}
 
-			var dicts = builder.ToArray();
-
 			// All worlds are added in a single call rather than one at a time.
-			Add(dicts);
+			Add(builder.ToArray());
 		}
 
 		/// <summary>

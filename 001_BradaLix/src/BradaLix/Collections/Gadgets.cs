@@ -131,15 +131,10 @@ namespace BradaLix.Collections
 				var slug = gadget.Key;
 
 				// Unlike Environments, Bake gets only the slug here.
-				var dict = Bake(slug);
-
-				builder.Add(dict);
+				builder.Add(Bake(slug));
 			}
 
-
-			var dicts = builder.ToArray();
-
-			Add(dicts);
+			Add(builder.ToArray());
 		}
 	}
 }

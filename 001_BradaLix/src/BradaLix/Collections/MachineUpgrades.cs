@@ -86,9 +86,7 @@ namespace BradaLix.Collections {
 				}
 			}
 
-			var rows = list.ToArray();
-
-			Add(rows);
+			Add(list.ToArray());
 		}
 
 		protected override void AllocateColumns() {

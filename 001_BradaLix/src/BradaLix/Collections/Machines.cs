@@ -458,9 +458,7 @@ namespace BradaLix.Collections {
 				list.Add(row);
 			}
 
-			var rows = list.ToArray();
-
-			this.Add(rows);
+			Add(list.ToArray());
 		}
 	}
 }

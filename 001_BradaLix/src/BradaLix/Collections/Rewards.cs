@@ -145,20 +145,16 @@ namespace BradaLix.Collections
       base.OnCreate();
 
       // Bakes one row per defined reward and adds them all in a single batch.
-      List<StoreDictionary> metadataValuesPool = new List<StoreDictionary>();
+      List<StoreDictionary> rows = new List<StoreDictionary>();
 
       foreach (KeyValuePair<string, Model> item in models)
       {
         string name = item.Key;
 
-        StoreDictionary metadataValue = Bake(name);
-
-        metadataValuesPool.Add(metadataValue);
+        rows.Add(Bake(name));
       }
 
-      StoreDictionary[] metadataValues = metadataValuesPool.ToArray();
-
-      Add(metadataValues);
+      Add(rows.ToArray());
     }
 
     protected override void AllocateColumns()

@@ -111,8 +111,7 @@ namespace BradaLix.UI.Menu
             {
                 // A failed purchase shows a toast and shakes the button instead of throwing.
                 Toast.CreateInMenu("insufficient_cash", Localization.Get("insufficient_cash"), 1.0f, Toast.dangerColor);
-                var button = element.button.GetComponent<RaisedButton>();
-                button.Shake();
+                element.button.GetComponent<RaisedButton>().Shake();
             }
         }
 
@@ -152,8 +151,7 @@ namespace BradaLix.UI.Menu
                         {
                             // Be patient and probably watch some ads
                             Toast.CreateInMenu("reward_ad_maximum", Localization.Get("reward_ad_maximum"), 1.0f, Toast.dangerColor);
-                            var button = element.button.GetComponent<RaisedButton>();
-                            button.Shake();
+                            element.button.GetComponent<RaisedButton>().Shake();
                             break;
                         }
                     }
@@ -219,8 +217,7 @@ namespace BradaLix.UI.Menu
                     if (Collections.Rewards.instance.WasGiven(slug))
                     {
                         Toast.CreateInMenu("reward_owned", Localization.Get("reward_owned"), 1.0f, Toast.infoColor);
-                        var button = element.button.GetComponent<RaisedButton>();
-                        button.Shake();
+                        element.button.GetComponent<RaisedButton>().Shake();
                     }
                     else if (!FacebookPlatform.isLogged)
                         // Give reward after this
