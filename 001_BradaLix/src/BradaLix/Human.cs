@@ -217,20 +217,20 @@ namespace BradaLix
 
                     int  X = Machine.equipped.absoluteX;
                     int  Y = Machine.equipped.absoluteY;
-                    // cy is the level and cx the row within it: Y 257 gives level 2, row 57.
-                    int cy = Y / 100;
-                    int cx = Y % 100;
+                    // Y 257 gives level 2, row 57.
+                    int level = Y / 100;
+                    int row = Y % 100;
 
                     // Hits the eight cells around the machine, each after a random delay of up to
                     // 0.175 s. Drilling is held for 2 s plus that maximum delay.
-                    Environment.equipped.CreateExplosion(cy, X - 1, cx - 1, Random.Range(0f, 0.175f));
-                    Environment.equipped.CreateExplosion(cy, X, cx - 1, Random.Range(0f, 0.175f));
-                    Environment.equipped.CreateExplosion(cy, X + 1, cx - 1, Random.Range(0f, 0.175f));
-                    Environment.equipped.CreateExplosion(cy, X + 1, cx, Random.Range(0f, 0.175f));
-                    Environment.equipped.CreateExplosion(cy, X + 1, cx + 1, Random.Range(0f, 0.175f));
-                    Environment.equipped.CreateExplosion(cy, X, cx + 1, Random.Range(0f, 0.175f));
-                    Environment.equipped.CreateExplosion(cy, X - 1, cx + 1, Random.Range(0f, 0.175f));
-                    Environment.equipped.CreateExplosion(cy, X - 1, cx, Random.Range(0f, 0.175f));
+                    Environment.equipped.CreateExplosion(level, X - 1, row - 1, Random.Range(0f, 0.175f));
+                    Environment.equipped.CreateExplosion(level, X, row - 1, Random.Range(0f, 0.175f));
+                    Environment.equipped.CreateExplosion(level, X + 1, row - 1, Random.Range(0f, 0.175f));
+                    Environment.equipped.CreateExplosion(level, X + 1, row, Random.Range(0f, 0.175f));
+                    Environment.equipped.CreateExplosion(level, X + 1, row + 1, Random.Range(0f, 0.175f));
+                    Environment.equipped.CreateExplosion(level, X, row + 1, Random.Range(0f, 0.175f));
+                    Environment.equipped.CreateExplosion(level, X - 1, row + 1, Random.Range(0f, 0.175f));
+                    Environment.equipped.CreateExplosion(level, X - 1, row, Random.Range(0f, 0.175f));
 
                     Machine.equipped.drill.Prevent(2.175f);
                     break;
@@ -246,33 +246,33 @@ namespace BradaLix
 
                     int  X = Machine.equipped.absoluteX;
                     int  Y = Machine.equipped.absoluteY;
-                    int cy = Y / 100;
-                    int cx = Y % 100;
+                    int level = Y / 100;
+                    int row = Y % 100;
 
                     // Hits the same ring of eight, then twelve cells of the surrounding 5×5 square
                     // without its corners, twenty in all. The hold is 2 s plus the 0.19 s maximum
                     // delay.
-                    Environment.equipped.CreateExplosion(cy, X - 1, cx - 1, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X, cx - 1, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X + 1, cx - 1, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X + 1, cx, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X + 1, cx + 1, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X, cx + 1, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X - 1, cx + 1, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X - 1, cx, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X - 1, row - 1, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X, row - 1, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X + 1, row - 1, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X + 1, row, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X + 1, row + 1, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X, row + 1, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X - 1, row + 1, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X - 1, row, Random.Range(0f, 0.19f));
 
-                    Environment.equipped.CreateExplosion(cy, X - 1, cx - 2, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X, cx - 2, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X + 1, cx - 2, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X + 2, cx - 1, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X + 2, cx, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X + 2, cx + 1, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X + 1, cx + 2, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X, cx + 2, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X - 1, cx + 2, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X - 2, cx + 1, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X - 2, cx, Random.Range(0f, 0.19f));
-                    Environment.equipped.CreateExplosion(cy, X - 2, cx - 1, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X - 1, row - 2, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X, row - 2, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X + 1, row - 2, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X + 2, row - 1, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X + 2, row, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X + 2, row + 1, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X + 1, row + 2, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X, row + 2, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X - 1, row + 2, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X - 2, row + 1, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X - 2, row, Random.Range(0f, 0.19f));
+                    Environment.equipped.CreateExplosion(level, X - 2, row - 1, Random.Range(0f, 0.19f));
 
                     Machine.equipped.drill.Prevent(2.19f);
                     break;
@@ -288,15 +288,15 @@ namespace BradaLix
 
                     int  X = Machine.equipped.absoluteX;
                     int  Y = Machine.equipped.absoluteY;
-                    int cy = Y / 100;
-                    int cx = Y % 100;
-                    int token = Machine.equipped.orientation;
+                    int level = Y / 100;
+                    int row = Y % 100;
+                    int orientation = Machine.equipped.orientation;
 
                     for(int x=1; x<=3; x++)
                     {
                         // Hits three cells ahead along orientation with delays of 0.08, 0.04 and 0
                         // s, so the farthest goes off first.
-                        Environment.equipped.CreateExplosion(cy, X + (x * token), cx, 0.12f - 0.04f * x);
+                        Environment.equipped.CreateExplosion(level, X + (x * orientation), row, 0.12f - 0.04f * x);
                     }
 
                     Machine.equipped.drill.Prevent(2.12f);
@@ -342,14 +342,14 @@ namespace BradaLix
 
                     int  X = Machine.equipped.absoluteX;
                     int  Y = Machine.equipped.absoluteY;
-                    int cy = Y / 100;
-                    int cx = Y % 100;
+                    int level = Y / 100;
+                    int row = Y % 100;
 
                     for(int i=1; i<=5; i++)
                     {
                         // Hits five cells at increasing row with delays from 0.16 down to 0 s,
                         // farthest first.
-                        Environment.equipped.CreateExplosion(cy, X, cx + i, 0.2f - 0.04f * i);
+                        Environment.equipped.CreateExplosion(level, X, row + i, 0.2f - 0.04f * i);
                     }
 
                     Machine.equipped.drill.Prevent(2.2f);

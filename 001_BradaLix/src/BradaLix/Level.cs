@@ -241,8 +241,8 @@ namespace BradaLix
 					while(ru.Length < 4) ru+= ruin.CharAt(t + ru.Length);
 					for(int i= 0; i < Tile.tunnels.Length; i ++)
 					{
-						string rui= Tile.tunnels[i];
-						if(rui != tu + ru) continue;
+						string pattern= Tile.tunnels[i];
+						if(pattern != tu + ru) continue;
 						int value= sorts[i];
 						int rotation= -t;
 						sprite= Collections.Tiles.GetSprite(environment.model.nature, value);
