@@ -36,9 +36,9 @@ public class TextTests
 	static string Shown(string path) => Scene.Find<Text>(path).text;
 
 	// The game's sources, where it names keys in full.
-	static readonly string sources = string.Concat(Directory.GetFiles(Path.Combine(Root(new DirectoryInfo(AppContext.BaseDirectory)), "001_BradaLix", "src"), "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText));
+	static readonly string sources = string.Concat(Directory.GetFiles(Path.Combine(Root(new DirectoryInfo(AppContext.BaseDirectory)), "BradaLix", "src"), "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText));
 
-	static string Root(DirectoryInfo dir) => Directory.Exists(Path.Combine(dir.FullName, "001_BradaLix")) ? dir.FullName : Root(dir.Parent);
+	static string Root(DirectoryInfo dir) => Directory.Exists(Path.Combine(dir.FullName, "BradaLix")) ? dir.FullName : Root(dir.Parent);
 
 	// The keys the code names in full and the ones it builds from its catalogues.
 	static IEnumerable<string> Keys()
